@@ -119,6 +119,8 @@ public class ConnectionController : MonoBehaviour
         if (!initialized)
             return;
 
+        NetworkCore.Instance.GetMessage();
+
         NetConnectionStatus newStatus = netClient.ConnectionStatus;
         // Events fire only on a change of status, so a status that stays the same across frames is
         // reported once.
@@ -259,6 +261,8 @@ public class ConnectionController : MonoBehaviour
         // Cancelling first keeps a pending timeout from marking a live connection as disconnected.
         StopTimeout();
         connectedFlag = true;
+        // A successful connection starts a fresh series of up to connectRetry attempts.
+        counter = 0;
 
         if (currentState == NetworkState.Connecting)
         {
@@ -291,8 +295,6 @@ public class ConnectionController : MonoBehaviour
 
         if (RetryConnection)
         {
-            // Every unexpected drop starts a fresh series of up to connectRetry attempts.
-            counter = 0;
             DoReconnection();
         }
     }

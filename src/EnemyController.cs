@@ -144,10 +144,10 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
             return;
         }
 
-        // A hole target in the follow branch makes it pick again at once instead of chasing.
+        // A hole target in the follow branch is chased.
         if (targetItem is IHole)
         {
-            GetNewTarget();
+            MoveToBlackHole();
             return;
         }
         MoveToRevivableItem();
@@ -407,8 +407,8 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
                 continue;
             }
 
-            // Assumes every tagged collider has an IItemsDataInfo in its parents.
-            if (itemsDataInfo.GetItemLevel() >= currentLevel)
+            // An item gone back to its pool is inactive, so none is found for its collider.
+            if (itemsDataInfo == null || itemsDataInfo.GetItemLevel() >= currentLevel)
             {
                 continue;
             }

@@ -648,6 +648,9 @@ public class GameAudioManager : BindableMonoBehaviour
 
     public void ResumeAllAudio()
     {
+        // Puts the sources back as the switches say.
+        SetSoundSwitch(soundSwitch);
+        SetEffectSwitch(effectSwitch);
     }
 
 	public void PlayAudioIgnorePause(string audioName)
@@ -725,11 +728,6 @@ public class GameAudioManager : BindableMonoBehaviour
         {
             return;
 
-        }
-        // While effects are muted, this returns without stopping.
-        if (isSoundMute)
-        {
-            return;
         }
         if (mutipleAudioDictionary.ContainsKey(audioName))
         {

@@ -155,9 +155,9 @@ public class GameLevelLoader : BindableMonoBehaviour
         float totalProgress = (async.progress + currentLoadIndex) / count;
 
 
-        // The clamp keeps Progress from going backwards; offset keeps the bar moving while Unity
-        // holds progress at 0.9.
-        Progress = Mathf.Clamp(async.progress + offset, Progress, 1f);
+        // Shows the overall progress. The clamp keeps Progress from going backwards; offset keeps
+        // the bar moving while Unity holds progress at 0.9.
+        Progress = Mathf.Clamp(totalProgress + offset, Progress, 1f);
 
         // With allowSceneActivation false, Unity stops progress at 0.9 until activation is
         // allowed.

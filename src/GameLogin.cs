@@ -20,6 +20,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
 	public GameObject store;
 	public SceneLoadingTask loadingTask;
 	public string messageBoxName = "MessageBoxYesNoPanel";
+	public string gameServer = "203.0.113.10";
+	public int gameServerPort = 3214;
 
 	IEnumerator timeoutTask;
 	int serverIndex;
@@ -71,6 +73,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
 		ClientNetworkService.Instance.ReplyLoginEvent += Instance_ReplyLoginEvent;
         ClientNetworkService.Instance.ReplyCreateAccountEvent += Instance_ReplyCreateAccountEvent;
 		ClientNetworkService.Instance.ReplyGetServerVersionEvent += Instance_ReplyGetServerVersionEvent;
+		ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTriggerTutorialStateEvent;
         ConnectionController.Instance.ConnectionTimeout += OnConnectionTimeout;
         ConnectionController.Instance.Connected += OnConnected;
 		var bm = BindingManager.Instance;
@@ -88,6 +91,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
 		ClientNetworkService.Instance.ReplyLoginEvent -= Instance_ReplyLoginEvent;
 		ClientNetworkService.Instance.ReplyCreateAccountEvent -= Instance_ReplyCreateAccountEvent;
 		ClientNetworkService.Instance.ReplyGetServerVersionEvent -= Instance_ReplyGetServerVersionEvent;
+		ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTriggerTutorialStateEvent;
 		if (ConnectionController.Instance != null) {
 			ConnectionController.Instance.ConnectionTimeout -= OnConnectionTimeout;
 			ConnectionController.Instance.Connected -= OnConnected;
@@ -155,10 +159,11 @@ public class GameLogin : BindableMonoBehaviour, ITask
 
 
 
-			// On success the state reaches EnterGame but done stays false here.
+			// On success the state reaches EnterGame; done is set by the tutorial flag reply.
 			CurrentState = State.EnterGame;
 
 			StopTimeout ();
+			ClientService.Instance.ServerService.GetTutorialFlag ();
 		}
 	}
 
@@ -221,8 +226,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
 	IEnumerator Login ()
 	{
 		// The config is overwritten on every run, so values set in MasterServer.Awake are replaced
-		// by this fixed server and port.
-		MasterServer.Instance.currentConfig =  new MasterServer.Config() { enableGameServer = true, gameServer = "203.0.113.10", gameServerPort = 3214 };
+		// by the gameServer and gameServerPort settings.
+		MasterServer.Instance.currentConfig =  new MasterServer.Config() { enableGameServer = true, gameServer = this.gameServer, gameServerPort = this.gameServerPort };
 		var config = MasterServer.Instance.currentConfig;
 		CurrentState = State.ConnectToServer;
 

@@ -208,8 +208,6 @@ public class HardRobot : BaseRobot
             return;
         }
 
-        // Only this branch sets attackTimer instead of changeTargetTimer, so the chase ends when
-        // the lock time left from earlier runs out.
         if (attackOver)
         {
 
@@ -218,7 +216,7 @@ public class HardRobot : BaseRobot
             if (target != null)
             {
                 //锁定目标随机锁定一段时间
-                attackTimer = Time.time + UnityEngine.Random.Range(targetLockRange.x, targetLockRange.y);
+                changeTargetTimer = Time.time + UnityEngine.Random.Range(targetLockRange.x, targetLockRange.y);
             }
 
             return;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Gravity;
 using Gravity.DataBinding;
 using System.Collections.Generic;
-using Gravity.ColorRoad.Network;
 using System.Linq;
 
 /// <summary>
@@ -482,9 +481,7 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
             blackHolePic.transform.localScale = Vector3.one * newLevelData.HoleScale;
             pipe.transform.localScale = blackHolePic.transform.localScale * 0.67f;
 
-            // This uses holeItemData from before it is swapped below, so the collider size matches
-            // the old level's scale.
-            holeSize = originalHoleSize * holeItemData.HoleScale;
+            holeSize = originalHoleSize * newLevelData.HoleScale;
             holeCollider.radius = holeSize;
 
             moveSpeed = Mathf.Max(newLevelData.MoveSpeed, initSpeed);
@@ -747,6 +744,7 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
             if (isPlayer)
             {
                 FollowBlackHoleMenuViewModel.Instance.SetScoreText(addExp.ToString());
+                GameMenuViewModel.Instance.AddEatCount();
             }
 
             ScoreViewModel.Instance.UpdateBalckHoleInfo(playerName, addExp, currentLevel);

@@ -38,10 +38,6 @@ public class SceneLoadingTask : MonoBehaviour, ITask
             {
                 Debug.LogFormat("Activate scene {0}", sceneName);
             }
-            // Activation is allowed as soon as loading reaches 0.9, so the scene switches without
-            // waiting for StartGameFunc.
-            async.allowSceneActivation = true;
-
                     done = true;
             }
         }

@@ -528,12 +528,12 @@ public class ScreenManagerEx : MonoBehaviour
 
     public void SetStateStackMemento(StateMemento memento)
     {
-        // The memento list is pushed in order, so its last entry becomes the top. This does not
-        // undo the Reverse in GetStateMemento.
+        // The memento list has the top state first (GetStateMemento reversed it), so it is pushed
+        // from its end to rebuild the same stack.
         stateStack.Clear();
-        foreach(var state in memento.stateList)
+        for (int i = memento.stateList.Count - 1; i >= 0; i--)
         {
-            stateStack.Push(state);
+            stateStack.Push(memento.stateList[i]);
         }
 
 

@@ -188,6 +188,7 @@ public class StartupController : BindableMonoBehaviour
 	/// </summary>
 	public void StartGameFunc()
 	{
+		clickedBtn = true;
         loadingTask.ActiveTheSceneLoadedJustNow();
 	}
 

@@ -111,10 +111,8 @@ public class Tornado : PlayerController, IPositionMonitorTarget
         {
             currentLevel++;
             transform.localScale = Vector3.one * nextLevelData.HoleScale;
-            // Size and speed come from the current level's data before it is swapped for the next,
-            // so they lag one level behind the new scale.
-            holeSize = originalHoleSize * holeItemData.HoleScale;
-            moveSpeed = holeItemData.MoveSpeed;
+            holeSize = originalHoleSize * nextLevelData.HoleScale;
+            moveSpeed = nextLevelData.MoveSpeed;
             levelInitExp = holeItemData.ExpData;
             holeItemData = nextLevelData;
         }

@@ -50,11 +50,11 @@ namespace Gravity.ColorRoad {
         internal NetworkMessageHandlers handlers;
 
         /// <summary>
-        /// This only creates the handler table. Nothing is registered here, so incoming messages
-        /// reach the events only after RegisterHandlers has run.
+        /// The handlers go into NetworkCore's table, the one its incoming messages are dispatched from.
         /// </summary>
         private ClientNetworkService() {
-            handlers = new NetworkMessageHandlers();
+            handlers = NetworkCore.Instance.Handlers;
+            RegisterHandlers();
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using csProto;
 using Gravity.Platform;
 using System;
 using System.Collections.Generic;
@@ -531,7 +530,7 @@ namespace Gravity.ColorRoad
                         break;
                     case ItemType.Avatar:
                         // Quits on an avatar the player already owns. Gold from Currency rewards
-                        // listed earlier in the same day has already been added in memory, but the
+                        // listed earlier in the same day goes back to the snapshot, and the
                         // sign-in day is not advanced.
                         if (!inventory.UnlockItems.ContainsKey(item.ItemID))
                         {
@@ -547,6 +546,7 @@ namespace Gravity.ColorRoad
                         else
                         {
                             //已经拥有物品,退出签到
+                            player.Gold = originGold2;
                             this.clientService.RaiseReplyClaimDailyRewardEvent(DailyRewardResult.AlreadyGainedAvatar, null);
                             return;
                         }
@@ -922,11 +922,22 @@ namespace Gravity.ColorRoad
         private void InitRemote()
         {
             var remoteService = ClientNetworkService.Instance;
+            // The pushed data goes into the messages LoggedIn creates. The same lambda gives equal
+            // delegates on this instance, so removing first keeps a second Init from adding twice.
+            Action<Lidgren.Network.NetBuffer> pushAccountData = buffer => { if (accountMessage != null) accountMessage.Deserialize(buffer); };
+            Action<Lidgren.Network.NetBuffer> pushGameStateData = buffer => { if (gameStateMessage != null) gameStateMessage.Deserialize(buffer); };
+            remoteService.PushAccountDataEvent -= pushAccountData;
+            remoteService.PushAccountDataEvent += pushAccountData;
+            remoteService.PushGameStateDataEvent -= pushGameStateData;
+            remoteService.PushGameStateDataEvent += pushGameStateData;
         }
 
         private void ClearRemote()
         {
             var remoteService = ClientNetworkService.Instance;
+            // Without messages the pushes stop here.
+            accountMessage = null;
+            gameStateMessage = null;
         }
 
         public void SetTutorialState(int stateCount)
@@ -984,6 +995,7 @@ namespace Gravity.ColorRoad
             random = new Random(seed);
 
             this.objectiveManager = new ObjectiveManager();
+            this.clientService = ClientService.Instance;
 
             this.database = DatabaseService.Instance;
             var isLoaded = this.database.Load();
@@ -1063,9 +1075,9 @@ namespace Gravity.ColorRoad
                 player.FlagName = "ICON_qizi_1";
             }
 
-            // The first-game check reads PlayerCharacter's LastStartGameTime, while the line below
-            // writes to player.
-            if (!TimeUtility.IsSameDay(PlayerCharacter.Instance.LastStartGameTime, now))
+            // The first-game check reads the player's LastStartGameTime before the line below
+            // overwrites it.
+            if (!TimeUtility.IsSameDay(player.LastStartGameTime, now))
             {
                 player.DailyFirstGame = true;
             }

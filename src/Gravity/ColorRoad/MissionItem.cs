@@ -9,7 +9,7 @@ namespace Gravity.ColorRoad
     /// the flags byte plus one int.
     /// </summary>
     [MessageCodeGeneration(true, true)]
-    public class MissionItem : MarkableObject, IMessage, Gravity.DataBinding.INotifyPropertyChanged
+    public class MissionItem : MarkableObject, IMessage, Gravity.DataBinding.INotifyPropertyChanged, IMissionMessage
     {
         private int missionID;
         private int currentValue;

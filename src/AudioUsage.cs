@@ -1,0 +1,6 @@
+public enum AudioUsage
+{
+    Common,
+    InGameAudio,
+    MainMenuAudio,
+}

@@ -1,0 +1,7 @@
+public enum GameAssetState
+{
+    Building,
+    Car,
+    Plant,
+    People,
+}

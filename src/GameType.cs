@@ -1,0 +1,6 @@
+public enum GameType
+{
+    NomalGame,
+    BattleGame,
+    SoloGame,
+}

@@ -1,0 +1,7 @@
+namespace Gravity.ColorRoad
+{
+    public class AccountArgs
+    {
+        public string deviceID;
+    }
+}

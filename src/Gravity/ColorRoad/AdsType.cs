@@ -1,0 +1,9 @@
+namespace Gravity.ColorRoad
+{
+    public enum AdsType
+    {
+        Banner,
+        Interstitial,
+        RewardVideo,
+    }
+}

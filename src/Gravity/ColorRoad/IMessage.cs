@@ -1,0 +1,10 @@
+using Lidgren.Network;
+
+namespace Gravity.ColorRoad
+{
+    public interface IMessage
+    {
+        void Serialize(NetBuffer buffer);
+        void Deserialize(NetBuffer buffer);
+    }
+}

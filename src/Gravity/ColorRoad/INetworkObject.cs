@@ -1,0 +1,7 @@
+namespace Gravity.ColorRoad
+{
+    public interface INetworkObject
+    {
+        int InstanceID { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Gravity.ColorRoad
+{
+    public enum InventoryResult
+    {
+        Success,
+        InvalidItemID,
+        AlreadyBought,
+        InvalidItemType,
+        NotEnoughGold,
+        InvalidPayment,
+    }
+}

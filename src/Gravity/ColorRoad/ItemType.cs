@@ -1,0 +1,14 @@
+namespace Gravity.ColorRoad
+{
+    public enum ItemType
+    {
+        Avatar,
+        SceneAssets,
+        GameScene,
+        Building,
+        Car,
+        Equipment,
+        Person,
+        Currency,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gravity.ColorRoad
+{
+    public enum LadderTournamentGroup
+    {
+    }
+}

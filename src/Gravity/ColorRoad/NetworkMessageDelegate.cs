@@ -1,0 +1,6 @@
+using Lidgren.Network;
+
+namespace Gravity.ColorRoad
+{
+    public delegate void NetworkMessageDelegate(NetIncomingMessage im);
+}

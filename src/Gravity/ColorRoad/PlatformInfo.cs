@@ -1,0 +1,7 @@
+namespace Gravity.ColorRoad
+{
+    public class PlatformInfo
+    {
+        public DevicePlatform devicePlatform;
+    }
+}

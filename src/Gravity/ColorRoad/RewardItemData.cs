@@ -1,0 +1,9 @@
+namespace Gravity.ColorRoad
+{
+    public class RewardItemData
+    {
+        public ItemType ItemType;
+        public int Amount;
+        public string ItemID;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gravity.DataBinding
+{
+    public class HierarchicalStateMachine
+    {
+    }
+}

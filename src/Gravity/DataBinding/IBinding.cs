@@ -1,0 +1,8 @@
+namespace Gravity.DataBinding
+{
+    public interface IBinding
+    {
+        void Bind(object source);
+        void Unbind();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Gravity.DataBinding
+{
+    public interface ICommand
+    {
+        bool CanExecute();
+        void Execute();
+    }
+}

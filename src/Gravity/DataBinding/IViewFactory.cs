@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Gravity.DataBinding
+{
+    public interface IViewFactory
+    {
+        GameObject CreateViewItem();
+        void ReleaseViewItem(GameObject viewItem);
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Main tutorial stages, completed in this order.
+/// </summary>
+public enum GuideStageType
+{
+    ChooseAssetsCategory,
+    UnlockAssets,
+    Completed,
+}

@@ -1,0 +1,6 @@
+public enum GuideStepType
+{
+    Step1,
+    Step2,
+    Step3,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IHole
+{
+    Vector3 TargetPosition { get; }
+
+    bool IsDead { get; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IObjectPool
+{
+    void SetFreeObject(GameObject obj);
+}

@@ -1,0 +1,4 @@
+public interface IPooledObject
+{
+    IObjectPool Pool { get; set; }
+}

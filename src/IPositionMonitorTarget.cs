@@ -1,0 +1,6 @@
+public interface IPositionMonitorTarget
+{
+    PositionMonitorTargetType MonitorType { get; }
+
+    void ChangeVisibleState(bool flag);
+}

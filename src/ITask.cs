@@ -1,0 +1,6 @@
+public interface ITask
+{
+    float Progress { get; }
+    bool IsDone { get; }
+    void StartTask();
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// The in-match overlay shown by GameMenuViewModel.
+/// </summary>
+public enum MenuSwitch
+{
+    None,
+    DeathMenu,
+    ReadyMenu,
+    AlarmMenu,
+    GameOverMenu,
+    WinnerEffect,
+}

@@ -1,0 +1,5 @@
+public enum MessageBoxExitResult
+{
+    NoMessageBox,
+    Closed
+}

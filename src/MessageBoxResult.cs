@@ -1,0 +1,9 @@
+public enum MessageBoxResult
+{
+    Yes,
+    No,
+    /// <summary>
+    /// The box was left with the back button.
+    /// </summary>
+    Cancel
+}

@@ -1,0 +1,5 @@
+public enum PositionMonitorTargetType
+{
+    Enemy,
+    Tornado,
+}

@@ -1,0 +1,6 @@
+public enum PowerUpType
+{
+    Nomal,
+    ScaleUp,
+    SpeedUp,
+}

@@ -1,0 +1,8 @@
+// Plain stand-in for the Unity engine (UnityEngine.Assertions.Assert): the first commit imports the
+// namespace but calls no member.
+namespace UnityEngine.Assertions
+{
+    public static class Assert
+    {
+    }
+}

@@ -1,0 +1,34 @@
+// Plain stand-in for the Unity engine (UnityEngine.Component).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject owner;
+
+        public GameObject gameObject { get { return owner; } }
+
+        public Transform transform { get { return owner?.transform; } }
+
+        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+
+        public bool CompareTag(string tag) { return owner.CompareTag(tag); }
+
+        public T GetComponent<T>() { return owner.GetComponent<T>(); }
+
+        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+
+        public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+
+        public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+
+        public void GetComponentsInChildren<T>(List<T> results) { owner.GetComponentsInChildren(results); }
+
+        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+    }
+}

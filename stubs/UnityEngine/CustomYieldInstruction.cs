@@ -1,0 +1,16 @@
+// Plain stand-in for the Unity engine (UnityEngine.CustomYieldInstruction): waits while keepWaiting.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current { get { return null; } }
+
+        public bool MoveNext() { return keepWaiting; }
+
+        public virtual void Reset() { }
+    }
+}

@@ -1,0 +1,7 @@
+// Plain stand-in for the Unity engine (UnityEngine.Material): a named asset.
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// Plain stand-in for the Unity engine (UnityEngine.PropertyAttribute): base of Inspector attributes.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public abstract class PropertyAttribute : Attribute
+    {
+        public int order { get; set; }
+    }
+}

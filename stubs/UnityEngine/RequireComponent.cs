@@ -1,0 +1,14 @@
+// Plain stand-in for the Unity engine (UnityEngine.RequireComponent): AddComponent adds the required ones.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+
+    }
+}

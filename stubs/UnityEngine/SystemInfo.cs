@@ -1,0 +1,19 @@
+// Plain stand-in for the Unity engine (UnityEngine.SystemInfo): a device id stable per machine.
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class SystemInfo
+    {
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                return Convert.ToHexString(hash).ToLowerInvariant();
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Plain stand-in for the Unity engine (UnityEngine.YieldInstruction).
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+}
