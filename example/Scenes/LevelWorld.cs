@@ -27,6 +27,16 @@ public static class LevelWorld
             ui.AddComponent<ToastViewModel>();
         }
         ui.AddComponent<EnemyPositionMonitor>().viewRange = 30f;
+        if (Object.FindObjectOfType<GameAudioManager>() == null)
+        {
+            // The in-game sounds the holes play.
+            var audio = new GameObject("GameAudioManager");
+            var sound = audio.AddComponent<GameAudioManager>();
+            sound.currentUsage = AudioUsage.InGameAudio;
+            sound.maxSfxVolume = 1f;
+            Child(audio, "Upgrade").AddComponent<AudioSource>();
+            Child(audio, "MonsterBorn1").AddComponent<AudioSource>();
+        }
 
         foreach (var avatar in GameDataSet.Instance.avatarDataDictionary.Values)
         {

@@ -107,7 +107,7 @@ public static class UiKit
             {
                 handedSource = source;
                 handedView = binding.View;
-                Utility.SetPropertyValue(source, collectionViewPath, handedView);
+                source.GetType().GetProperty(collectionViewPath).SetValue(source, handedView);
             }
         }
 

@@ -157,6 +157,7 @@ namespace Lidgren.Network
             im.SenderConnection = conn;
             im.SenderEndPoint = conn != null ? conn.RemoteEndPoint : null;
             received.Enqueue(im);
+            replyDeadline = 0;
             Monitor.PulseAll(sync);
         }
 

@@ -40,9 +40,6 @@ namespace ColorRoad.Tests
             svc.GetPlayerData();
             svc.SetUsername("Tester");
             LocalServerService.Instance.BeginGame();
-            var audio = new GameObject("GameAudioManager");
-            UnityEngine.Object.DontDestroyOnLoad(audio);
-            audio.AddComponent<GameAudioManager>();
             LevelScenes.Register();
             GlobalInfoManager.Instance.CurrentGameSceneType = SceneType.DefaultLandMap;
             GameLevelLoader.SceneLoadDone = true;
