@@ -31,6 +31,7 @@ public class SessionController : MonoBehaviour
 
     private void OnReplyLogin(LoginResult result, LoginReplyMessage reply)
     {
+        Debug.LogFormat("Login {0}", result);
         if (result == LoginResult.Success && LoggedIn != null)
         {
             LoggedIn();

@@ -1,6 +1,6 @@
 // Plain stand-in for the game's server: the console entry point. Options: --port N (default 3214),
 // --version N (the server version it answers, default 1). Stops on Ctrl-C or SIGTERM.
-using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace GameServer
@@ -22,9 +22,11 @@ namespace GameServer
             server.Start();
 
             var stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { stop.Set(); server.Stop(); };
-            stop.Wait();
+            using (PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); }))
+            using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); }))
+            {
+                stop.Wait();
+            }
             server.Stop();
         }
     }

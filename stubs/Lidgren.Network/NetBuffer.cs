@@ -14,30 +14,11 @@ namespace Lidgren.Network
         public byte[] Data
         {
             get { return m_data; }
-            set { m_data = value ?? new byte[0]; }
         }
 
         public int LengthBytes
         {
             get { return m_lengthBytes; }
-            set { EnsureSize(value); m_lengthBytes = value; }
-        }
-
-        public int LengthBits
-        {
-            get { return m_lengthBytes * 8; }
-        }
-
-        /// <summary>Read position in bits, as the library counts it.</summary>
-        public long Position
-        {
-            get { return (long)m_readPosition * 8; }
-            set { m_readPosition = (int)(value / 8); }
-        }
-
-        public int PositionInBytes
-        {
-            get { return m_readPosition; }
         }
 
         private void EnsureSize(int bytes)
@@ -90,7 +71,7 @@ namespace Lidgren.Network
             Write(bytes);
         }
 
-        public void WriteVariableUInt32(uint value)
+        private void WriteVariableUInt32(uint value)
         {
             while (value >= 0x80)
             {
@@ -117,7 +98,7 @@ namespace Lidgren.Network
             return result;
         }
 
-        public uint ReadVariableUInt32()
+        private uint ReadVariableUInt32()
         {
             uint result = 0;
             int shift = 0;

@@ -20,21 +20,11 @@ namespace Lidgren.Network
             lastReceived = NetPeer.Now;
         }
 
-        public NetPeer Peer
-        {
-            get { return peer; }
-        }
-
         public IPEndPoint RemoteEndPoint { get; private set; }
 
         public NetConnectionStatus Status
         {
             get { return status; }
-        }
-
-        public NetSendResult SendMessage(NetOutgoingMessage msg, NetDeliveryMethod method, int sequenceChannel)
-        {
-            return peer.SendMessage(msg, this, method, sequenceChannel);
         }
 
         public void Disconnect(string byeMessage)

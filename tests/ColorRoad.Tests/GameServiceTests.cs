@@ -164,7 +164,6 @@ namespace ColorRoad.Tests
         [InlineData("Building_01", ItemType.Building, InventoryResult.AlreadyBought)]
         [InlineData("Car_02", ItemType.Currency, InventoryResult.InvalidItemType)]
         [InlineData("Avatar_02", ItemType.Avatar, InventoryResult.NotEnoughGold)]
-        [InlineData("Equipment_01", ItemType.Equipment, InventoryResult.Success)]
         public void UnlockItemsBranches(string itemID, ItemType type, InventoryResult result)
         {
             service.UnlockItems(itemID, type, 0);

@@ -131,7 +131,7 @@ namespace ColorRoad.Tests
 
         /// <summary>
         /// The server goes away after a login and every connect attempt fails fast (Disconnected):
-        /// the attempts stop after connectRetry reconnection timeouts.
+        /// the attempts stop with the connectRetry-th reconnection timeout, not long after.
         /// </summary>
         [Fact]
         public void ReconnectingStopsAtConnectRetryWhileTheServerStaysAway()
@@ -140,6 +140,7 @@ namespace ColorRoad.Tests
             RunUntil(() => login.IsDone);
             var controller = ConnectionController.Instance;
             UnityEngine.Object.DontDestroyOnLoad(controller.gameObject);
+            controller.connectTimeout = 1f;
             var config = NetworkCore.Instance.Client.Configuration;
             config.MaximumHandshakeAttempts = 1;
             config.ResendHandshakeInterval = 0.02f;
@@ -149,12 +150,7 @@ namespace ColorRoad.Tests
 
             server.Stop();
             server = null;
-            float end = Time.unscaledTime + 10 * controller.connectTimeout;
-            while (failed == 0 && Time.unscaledTime < end)
-            {
-                EngineHost.Frame();
-                Thread.Sleep(1);
-            }
+            RunUntil(() => failed > 0, 2 * controller.connectTimeout);
 
             Assert.True(failed > 0);
             Assert.Equal(0, reconnected);

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Lidgren.Network;
 
 namespace Gravity.ColorRoad
@@ -8,6 +9,8 @@ namespace Gravity.ColorRoad
     /// </summary>
     public class RemoteServerService : IServerNetworkService
     {
+        private static readonly ILogger logger = new UnityLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
         public void GetServerVersion()
         {
             Send(CreateRequest(ClientServiceMsgType.RequestGetServerVersion));
@@ -61,6 +64,7 @@ namespace Gravity.ColorRoad
 
         private NetOutgoingMessage CreateRequest(ClientServiceMsgType type)
         {
+            logger.Info("Request {0}", type);
             var om = NetworkCore.Instance.Client.CreateMessage();
             om.Write((ushort)type);
             return om;
