@@ -14,6 +14,7 @@ public class LevelItemManager : MonoBehaviour
     public LevelMode levelMode;
 
     public int tornadoStartLevel = 1;
+    public string defaultPlayerName = "我";
 
     internal List<PlayerController> holesContainer = new List<PlayerController>();
 
@@ -69,7 +70,8 @@ public class LevelItemManager : MonoBehaviour
             else if (hole.CompareTag("Player"))
             {
                 hole.isPlayer = true;
-                hole.playerName = playerData.Username;
+                // A player who has set no name yet is ranked under the default one.
+                hole.playerName = string.IsNullOrEmpty(playerData.Username) ? defaultPlayerName : playerData.Username;
                 hole.headIcon = playerData.FlagName;
                 hole.isFlagHead = true;
                 // A new player has chosen no avatar yet and plays with the plain hole.

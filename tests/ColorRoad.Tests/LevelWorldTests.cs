@@ -47,7 +47,6 @@ namespace ColorRoad.Tests
 
         public void Dispose()
         {
-            Input.SetAxis("Vertical", 0);
             EngineHost.Reset();
             Directory.Delete(save, true);
         }
