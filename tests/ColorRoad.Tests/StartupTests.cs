@@ -112,10 +112,10 @@ namespace ColorRoad.Tests
         }
 
         [Theory]
-        [InlineData(null, "127.0.0.2")]
+        [InlineData(null, "kept")]
         [InlineData("{ \"gameServer\": \"127.0.0.1\", \"gameServerPort\": 4000 }", "127.0.0.1")]
-        [InlineData("{ not json", "127.0.0.2")]
-        [InlineData("", "127.0.0.2")]
+        [InlineData("{ not json", "kept")]
+        [InlineData("", "kept")]
         public void DownloadConfigTask_KeepsTheConfigUnlessANewOneParses(string text, string server)
         {
             var cdn = Path.Combine(save, "cdn");
@@ -127,7 +127,7 @@ namespace ColorRoad.Tests
                 new GameObject("MasterServer").AddComponent<MasterServer>().cdnUrl = "file://" + cdn;
                 task = new GameObject("DownloadConfigTask").AddComponent<DownloadConfigTask>();
             });
-            MasterServer.Instance.currentConfig.gameServer = "127.0.0.2";
+            MasterServer.Instance.currentConfig.gameServer = "kept";
 
             task.StartTask();
             EngineHost.Wait(1);
