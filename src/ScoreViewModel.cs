@@ -73,7 +73,7 @@ public class ScoreViewModel : BindableMonoBehaviour
 
     public void UpdateBalckHoleInfo(string name, int addExp, int level)
     {
-        // Holes without a name (the tornado) are not ranked.
+        // Holes without a name are not ranked.
         if (name == null)
         {
             return;

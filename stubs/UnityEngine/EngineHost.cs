@@ -101,6 +101,7 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.timeScale = 1f;
             QuitRequested = false;
+            Random.InitState(0);
         }
 
         internal static void Register(GameObject go) { objects.Add(go); }
