@@ -69,14 +69,14 @@ namespace UnityEngine
                 bool engineState = component && t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!engineState && !(Serialized(f) && SerializableType(f.FieldType))) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
                 }
             }
         }
 
-        static bool Serialized(FieldInfo f) { return f.IsPublic && !f.IsNotSerialized; }
+        static bool Serialized(FieldInfo f) { return f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false); }
 
         static bool SerializableType(Type type)
         {
@@ -85,7 +85,7 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(type.GetGenericArguments()[0]);
             if (type.IsValueType && type.Assembly == typeof(Object).Assembly) return true;
             if (type.IsInterface || type.IsAbstract || typeof(Delegate).IsAssignableFrom(type) || type.Assembly == typeof(object).Assembly) return false;
-            return type.IsSerializable;
+            return type.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static object CopyValue(object value, Dictionary<object, object> map, int depth)
