@@ -9,7 +9,6 @@ namespace UnityEngine
 
         public static void SetAxis(string axisName, float value) { axes[axisName] = Mathf.Clamp(value, -1f, 1f); }
 
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
         public static float GetAxisRaw(string axisName)
         {
