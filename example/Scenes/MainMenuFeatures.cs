@@ -28,12 +28,12 @@ public static class MainMenuFeatures
 
         var itemPrefab = new GameObject("AssetItem");
         itemPrefab.AddComponent<DataContext>();
-        var nameBinder = itemPrefab.AddComponent<UiKit.PropertyBinder>();
+        var nameBinder = itemPrefab.AddComponent<PropertyBinder>();
         nameBinder.sourcePath = "AssetName";
         nameBinder.targetProperty = "name";
         EngineHost.AsPrefab(itemPrefab);
 
-        var list = gallery.AddComponent<UiKit.ListView>();
+        var list = gallery.AddComponent<ContainerControlBinder>();
         list.sourcePath = "GameAssetsList";
         list.collectionViewPath = "CollectionView";
         list.itemPrefab = itemPrefab;

@@ -35,14 +35,14 @@ public static class MainMenuScene
 
         var flagPrefab = new GameObject("Flag");
         flagPrefab.AddComponent<DataContext>();
-        flagPrefab.AddComponent<UiKit.PropertyBinder>().sourcePath = "IconName";
-        flagPrefab.GetComponent<UiKit.PropertyBinder>().targetProperty = "name";
+        flagPrefab.AddComponent<PropertyBinder>().sourcePath = "IconName";
+        flagPrefab.GetComponent<PropertyBinder>().targetProperty = "name";
         EngineHost.AsPrefab(flagPrefab);
 
         var buttons = new GameObject("MenuButtons");
         buttons.AddComponent<Buttons>();
         buttons.AddComponent<DataContext>().sourceName = "Menu";
-        var list = buttons.AddComponent<UiKit.ListView>();
+        var list = buttons.AddComponent<ContainerControlBinder>();
         list.sourcePath = "Flags";
         list.itemPrefab = flagPrefab;
         list.container = UiKit.CreatePanel(canvas, "FlagList").transform;
@@ -92,7 +92,7 @@ public static class MainMenuScene
 
         public List<GameObject> FlagViews
         {
-            get { return GetComponent<UiKit.ListView>().container.Cast<Transform>().Select(t => t.gameObject).ToList(); }
+            get { return GetComponent<ContainerControlBinder>().container.Cast<Transform>().Select(t => t.gameObject).ToList(); }
         }
 
         void Awake()
