@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using Gravity.ColorRoad;
 using UnityEngine;
 
 /// <summary>
 /// Drives the tutorial nodes: the nodes of the current stage show their tutorial, completing one
 /// moves on to the next stage. Shown views are lifted under guidePanel, above the guide overlay.
+/// Progress is kept by the game service: a flag bit per completed stage, state 1 once all are done.
 /// </summary>
 public class TutorialGuideManager : MonoBehaviour
 {
@@ -18,6 +20,8 @@ public class TutorialGuideManager : MonoBehaviour
     private List<ITutorialItem> nodes = new List<ITutorialItem>();
 
     private List<ConditionTutorialStage> completedConditions = new List<ConditionTutorialStage>();
+
+    private uint tutorialFlag;
 
     private static TutorialGuideManager instance;
     public static TutorialGuideManager Instance
@@ -40,6 +44,49 @@ public class TutorialGuideManager : MonoBehaviour
     void Awake()
     {
         instance = this;
+    }
+
+    void Start()
+    {
+        ClientService.Instance.ReplyGetTutorialStateEvent += Instance_ReplyGetTutorialStateEvent;
+        ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTutorialFlagEvent;
+        ClientService.Instance.ServerService.GetTutorialState();
+        ClientService.Instance.ServerService.GetTutorialFlag();
+    }
+
+    void OnDestroy()
+    {
+        ClientService.Instance.ReplyGetTutorialStateEvent -= Instance_ReplyGetTutorialStateEvent;
+        ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTutorialFlagEvent;
+    }
+
+    void Instance_ReplyGetTutorialStateEvent(int state)
+    {
+        if (state > 0)
+            ResumeAt(GuideStageType.Completed);
+    }
+
+    void Instance_ReplyGetTutorialFlagEvent(uint flag)
+    {
+        tutorialFlag = flag;
+        var stage = currentStage;
+        while (stage != GuideStageType.Completed && (flag & (1u << (int)stage)) != 0)
+            stage++;
+        ResumeAt(stage);
+    }
+
+    void ResumeAt(GuideStageType stage)
+    {
+        if (stage <= currentStage)
+            return;
+
+        currentStage = stage;
+        Debug.Log("Tutorial stage: " + currentStage);
+        foreach (ITutorialItem node in nodes.ToArray())
+        {
+            if (!node.IsConditionTutorial)
+                RefreshTutorialStageState(node);
+        }
     }
 
     public bool RegisterTutorialChildNode(ITutorialItem item)
@@ -90,13 +137,11 @@ public class TutorialGuideManager : MonoBehaviour
         if (item.Stage != currentStage || currentStage == GuideStageType.Completed)
             return;
 
-        currentStage++;
-        Debug.Log("Tutorial stage: " + currentStage);
-        foreach (ITutorialItem node in nodes.ToArray())
-        {
-            if (!node.IsConditionTutorial)
-                RefreshTutorialStageState(node);
-        }
+        tutorialFlag |= 1u << (int)currentStage;
+        ClientService.Instance.ServerService.SetTutorialFlag(tutorialFlag);
+        ResumeAt(currentStage + 1);
+        if (currentStage == GuideStageType.Completed)
+            ClientService.Instance.ServerService.SetTutorialState(1);
     }
 
     /// <summary>

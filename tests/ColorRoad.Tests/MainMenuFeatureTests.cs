@@ -194,5 +194,16 @@ namespace ColorRoad.Tests
             Assert.False(guide.hand.activeSelf);
             Assert.False(node.trueTargets[0].activeSelf);
         }
+
+        [Fact]
+        public void TutorialProgressIsKeptForTheNextRun()
+        {
+            ((MainMenuFeatures.Buttons)BindingManager.Instance.GetSource("Features")).GameAssetsMenu.Execute();
+            EngineHost.Frames(3);
+            Gallery.OnClickCarToggle.Execute();
+
+            Start();
+            Assert.Equal(GuideStageType.UnlockAssets, TutorialGuideManager.Instance.CurrentStage);
+        }
     }
 }
