@@ -33,6 +33,11 @@ public static class MainMenuScene
         UiKit.CreateMessageBoxManager("HintMessageBox", ScreenPanelsContainer.GainedAvatarMessageBox,
             ScreenPanelsContainer.SelectPowerUpMessageBox, ScreenPanelsContainer.VirtualFindMessageBox);
 
+        var start = new GameObject(StartGameViewModel.BindName).AddComponent<StartGameViewModel>();
+        start.sceneType = SceneType.DefaultLandMap;
+        start.sceneAssets = "CityAssets";
+        start.gameObject.AddComponent<VirtualFindPlayerViewModel>().findTime = 2f;
+
         var flagPrefab = new GameObject("Flag");
         flagPrefab.AddComponent<DataContext>();
         flagPrefab.AddComponent<UiKit.PropertyBinder>().sourcePath = "IconName";

@@ -171,6 +171,26 @@ namespace ColorRoad.Tests
             Assert.True(click.isPlaying);
         }
 
+        /// <summary>
+        /// The menu starts a round: the power-up box, a video for ScaleUp, the search box, then City
+        /// with the menu's scene assets and the player at ScaleUp's level.
+        /// </summary>
+        [Fact]
+        public void NormalGameOffersPowerUpFindsOpponentsAndLoadsCity()
+        {
+            GlobalInfoManager.Instance.CurrentSceneAssets = null;
+            var start = StartGameViewModel.Instance;
+            start.NormalGame.Execute();
+            Assert.Equal(ScreenPanelsContainer.SelectPowerUpMessageBox, MessageBoxManager.Instance.CurrentMessageBox);
+            start.ScaleUpPowerUp.Execute();
+            start.StartGame.Execute();
+            Assert.Equal(ScreenPanelsContainer.VirtualFindMessageBox, MessageBoxManager.Instance.CurrentMessageBox);
+
+            EngineHost.Wait(5);
+            Assert.Equal("CityAssets", GlobalInfoManager.Instance.CurrentSceneAssets);
+            Assert.Equal(3, ScoreViewModel.Instance.player.GetItemLevel());
+        }
+
         [Fact]
         public void TutorialStageCompletesWhenTheBoundValueChanges()
         {
