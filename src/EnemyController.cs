@@ -73,6 +73,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
     /// </summary>
     protected override void OnStart()
     {
+        base.OnStart();
         itemsCollider = new List<Collider>();
         eatableTargets = new List<IItemsDataInfo>();
         holeTargets = new List<IHole>();

@@ -206,7 +206,7 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
         holeSize = originalHoleSize * holeItemData.HoleScale;
         holeCollider.radius = holeSize;
 
-        moveSpeed = holeItemData.MoveSpeed;
+        moveSpeed = Mathf.Max(holeItemData.MoveSpeed, initSpeed);
 
         eatTargets = new Dictionary<string, int>();
         if (currentCamera != null)
@@ -248,8 +248,8 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
                     }
                     break;
                 case PowerUpType.SpeedUp:
-                    // SpeedUp keeps level 3's speed as a floor. ExpUp never sets moveSpeed below
-                    // it.
+                    // SpeedUp keeps level 3's speed as a floor: at the start, on level-ups and on
+                    // revive.
                     initSpeed = initHoleData.MoveSpeed;
                     break;
                 default:
@@ -558,7 +558,7 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
         holeSize = originalHoleSize * holeItemData.HoleScale;
         holeCollider.radius = holeSize;
 
-        moveSpeed = holeItemData.MoveSpeed;
+        moveSpeed = Mathf.Max(holeItemData.MoveSpeed, initSpeed);
 
         if (uiCamera != null && !uiCamera.activeInHierarchy)
         {
@@ -629,6 +629,10 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
         ExpUp(addExp);
 
         enemy.ItemDie();
+        if (levelMode == LevelMode.BattleRoyale && !enemy.isPlayer)
+        {
+            enemy.Kill();
+        }
 
         if (enemy.isPlayer)
         {
@@ -640,7 +644,7 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
             {
                 enemy.eatTargets.Add("BeEaten", 1);
             }
-            if (levelMode == LevelMode.Solo)
+            if (levelMode != LevelMode.BattleRoyale)
             {
                 GameMenuViewModel.Instance.ShowDeathMenu(playerName);
             }

@@ -170,6 +170,58 @@ namespace ColorRoad.Tests
             Assert.False(prey.IsDead);
         }
 
+        // The eater, held still, lies over the prey; the eater is at least level 3, so the player
+        // (counted as level 3) never eats it back.
+        static void Eat(PlayerController eater, PlayerController prey)
+        {
+            eater.enabled = false;
+            while (eater.GetItemLevel() < 3)
+                eater.ExpUp(50);
+            prey.transform.position = eater.transform.position;
+            EngineHost.Frames(2);
+        }
+
+        [Fact]
+        public void EatenPlayerSeesTheDeathMenuAndRevivesAtItsSpeedUpFloor()
+        {
+            PlayerPowerUpController.Instance.AddPowerUp(PowerUpType.SpeedUp);
+            Load();
+            Assert.Equal(6f, player.moveSpeed);
+            var killer = GameObject.FindObjectOfType<EnemyController>();
+            Eat(killer, player);
+            killer.gameObject.SetActive(false);
+
+            Assert.True(player.IsDead);
+            Assert.Equal(MenuSwitch.DeathMenu, GameMenuViewModel.Instance.MenuSwitcher);
+            Assert.Contains(killer.playerName, GameMenuViewModel.Instance.KillerName);
+            EngineHost.Wait(5.5f);
+            Assert.False(player.IsDead);
+            Assert.Equal(MenuSwitch.None, GameMenuViewModel.Instance.MenuSwitcher);
+            Assert.Equal(6f, player.moveSpeed);
+        }
+
+        [Fact]
+        public void RoyaleRankAtThePlayersDeathCountsTheLivingAiHoles()
+        {
+            Load("BattleRoyale");
+            Eat(GameObject.FindObjectOfType<EnemyController>(), player);
+
+            Assert.Equal(5, RewardGetter.Instance.Rank);
+        }
+
+        // Each AI hole the player eats leaves the round; the last hole left wins it.
+        [Fact]
+        public void RoyaleEatenHolesLeaveAndThePlayerLeftLastWins()
+        {
+            Load("BattleRoyale");
+            foreach (var hole in LevelItemManager.Instance.holesContainer.Where(h => h != player).ToList())
+                Eat(player, hole);
+
+            Assert.Equal(new[] { player }, LevelItemManager.Instance.holesContainer);
+            Assert.Equal("RoyaleStatisticMenu", MessageBoxManager.Instance.CurrentMessageBox);
+            Assert.Equal(1, RewardGetter.Instance.Rank);
+        }
+
         [Fact]
         public void ItemsFallInOnlyWhenUnlockedNotHangingAndNotAboveTheHole()
         {

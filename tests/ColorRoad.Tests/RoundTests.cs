@@ -272,6 +272,24 @@ namespace ColorRoad.Tests
             Assert.Equal(gold + 120, Saved.Gold);
         }
 
+        // The double reward is offered from 10 % progress, where the first tier starts.
+        [Fact]
+        public void SoloRoundEndingBelowThirtyPercentPaysTheFirstTierAndItsDouble()
+        {
+            Load("SoloMode");
+            var solo = Find<SoloGameViewModel>();
+            var timer = Find<RoundTimer>();
+            RunUntil(() => timer.isStart, 5f);
+            solo.UpdateProgress(0.2f);
+            long gold = Saved.Gold;
+            timer.oneRoundTime = 2f;
+            RunUntil(() => timer.isGameOver, 5f);
+            solo.DoubleReward.Execute();
+
+            Assert.Equal(gold + 60, Saved.Gold);
+            Assert.Equal(50, RewardGetter.Instance.Exp);
+        }
+
         /// <summary>
         /// The royale's statistic settles the rank once with the game service and opens its menu.
         /// </summary>
