@@ -108,6 +108,7 @@ public class ConnectionController : MonoBehaviour
         instance = this;
 
         sessionController = GetComponent<SessionController>();
+        DontDestroyOnLoad(gameObject);
 
         // Nothing is polled in Update until NetworkCore raises Initialized and the client
         // reference is captured.
@@ -286,6 +287,9 @@ public class ConnectionController : MonoBehaviour
     {
         logger.Info("OnDisconnected");
 
+        // Only a dropped connection starts reconnecting; a failed attempt is left to its running
+        // timeout, which counts it and starts the next one.
+        bool dropped = currentState == NetworkState.Connected;
         currentState = NetworkState.Disconnected;
 
         if (Disconnected != null)
@@ -293,7 +297,7 @@ public class ConnectionController : MonoBehaviour
             Disconnected();
         }
 
-        if (RetryConnection)
+        if (dropped && RetryConnection)
         {
             DoReconnection();
         }
@@ -349,12 +353,8 @@ public class ConnectionController : MonoBehaviour
 
     private void StartTimeout(Action action)
     {
-        // The error is logged but the old task is only dropped from the field, not stopped, so
-        // both timeouts can fire.
-        if (timeoutTask != null)
-        {
-            logger.Error("Task is already started");
-        }
+        // A running timeout is stopped first, so only the new one can fire.
+        StopTimeout();
 
         timeoutTask = TimeService.Instance.CreateScheduledAction(action, TimeSpan.FromSeconds(this.connectTimeout));
         TimeService.Instance.StartTask(timeoutTask);

@@ -124,8 +124,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
 
 	void OnConnected ()
 	{
-		// The version request gets a NetworkTimeout (10 s) guard; only a successful login calls
-		// StopTimeout, so a failed create or login leaves it running.
+		// The version request gets a NetworkTimeout (10 s) guard; only a successful login or the
+		// version box calls StopTimeout, so a failed create or login leaves it running.
 		CurrentState = State.CheckVersion;
 		ClientNetworkService.Instance.ServerService.GetServerVersion ();
 		StartTimeout (() => OnNetworkTimeout ());
@@ -161,6 +161,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
 
 			// On success the state reaches EnterGame; done is set by the tutorial flag reply.
 			CurrentState = State.EnterGame;
+			LocalServerService.Instance.BeginGame ();
 
 			StopTimeout ();
 			ClientService.Instance.ServerService.GetTutorialFlag ();
@@ -188,9 +189,10 @@ public class GameLogin : BindableMonoBehaviour, ITask
 
 	void Instance_ReplyGetServerVersionEvent (int serverVersion)
 	{
-		// Any mismatch, older or newer, opens the prompt; the network flow stops here until the
-		// player answers.
+		// Any mismatch, older or newer, opens the prompt; the network flow and its timeout stop
+		// here until the player answers.
 		if (clientVersion != serverVersion) {
+			StopTimeout ();
 			var args = new MessageBoxManager.MessageBoxArgs ();
 			args.titleText = "版本更新提示";
 			args.messageText = "请更新游戏到最新版本";

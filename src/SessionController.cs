@@ -4,7 +4,8 @@ using Gravity.ColorRoad;
 
 /// <summary>
 /// Logs in to the game server with the device id as login token and reports the session from
-/// the server's login and logout replies.
+/// the server's login and logout replies; logs in again after a reconnect and counts a failed
+/// reconnection as logged out.
 /// </summary>
 public class SessionController : MonoBehaviour
 {
@@ -16,6 +17,13 @@ public class SessionController : MonoBehaviour
     {
         ClientNetworkService.Instance.ReplyLoginEvent += OnReplyLogin;
         ClientNetworkService.Instance.ReplyLogoutEvent += OnReplyLogout;
+    }
+
+    void Start()
+    {
+        var connection = GetComponent<ConnectionController>();
+        connection.Reconnected += Login;
+        connection.ReconnectionFailed += OnReconnectionFailed;
     }
 
     void OnDestroy()
@@ -35,6 +43,14 @@ public class SessionController : MonoBehaviour
         if (result == LoginResult.Success && LoggedIn != null)
         {
             LoggedIn();
+        }
+    }
+
+    private void OnReconnectionFailed()
+    {
+        if (LoggedOut != null)
+        {
+            LoggedOut();
         }
     }
 

@@ -99,6 +99,7 @@ namespace ColorRoad.Tests
         {
             var login = StartGame(StartServer(2));
             RunUntil(() => MessageBoxManager.Instance.CurrentMessageBox == login.messageBoxName);
+            EngineHost.Wait(11f);
             Assert.False(login.IsDone);
 
             (yes ? MessageBoxManager.Instance.Yes : MessageBoxManager.Instance.No).Execute();
@@ -138,25 +139,75 @@ namespace ColorRoad.Tests
         {
             var login = StartGame(StartServer());
             RunUntil(() => login.IsDone);
-            var controller = ConnectionController.Instance;
-            UnityEngine.Object.DontDestroyOnLoad(controller.gameObject);
-            controller.connectTimeout = 1f;
-            var config = NetworkCore.Instance.Client.Configuration;
-            config.MaximumHandshakeAttempts = 1;
-            config.ResendHandshakeInterval = 0.02f;
+            var controller = FailFast();
             int failed = 0, reconnected = 0;
             controller.ReconnectionFailed += () => failed++;
             controller.Reconnected += () => reconnected++;
 
             server.Stop();
             server = null;
-            RunUntil(() => failed > 0, 2 * controller.connectTimeout);
+            RunUntil(() => failed > 0, (controller.connectRetry + 1) * controller.connectTimeout);
 
             Assert.True(failed > 0);
             Assert.Equal(0, reconnected);
             Assert.False(controller.RetryConnection);
+            Assert.Equal(LocalServerService.NetworkMode.Offline, LocalServerService.Instance.Mode);
             EngineHost.Wait(1f);
             Assert.Equal(NetConnectionStatus.Disconnected, NetworkCore.Instance.Client.ConnectionStatus);
+        }
+
+        /// <summary>
+        /// The logged-in controller with a 1 s timeout, each connect attempt failing at once.
+        /// </summary>
+        static ConnectionController FailFast()
+        {
+            var controller = ConnectionController.Instance;
+            controller.connectTimeout = 1f;
+            var config = NetworkCore.Instance.Client.Configuration;
+            config.MaximumHandshakeAttempts = 1;
+            config.ResendHandshakeInterval = 0.02f;
+            return controller;
+        }
+
+        [Fact]
+        public void ServerBackWithinTheRetriesReconnectsOnceAndLogsInAgain()
+        {
+            int port = StartServer();
+            var login = StartGame(port);
+            RunUntil(() => login.IsDone);
+            var controller = FailFast();
+            int drops = 0, reconnected = 0, logins = 0;
+            controller.Disconnected += () => drops++;
+            controller.Reconnected += () => reconnected++;
+            Action<LoginResult, LoginReplyMessage> onLogin = (r, m) => logins++;
+            ClientNetworkService.Instance.ReplyLoginEvent += onLogin;
+
+            server.Stop();
+            RunUntil(() => drops > 1, 0.5f);
+            server = new Server(port, 1);
+            server.Start();
+            RunUntil(() => reconnected > 0, 2 * controller.connectTimeout);
+            EngineHost.Wait(2 * controller.connectTimeout);
+            ClientNetworkService.Instance.ReplyLoginEvent -= onLogin;
+
+            Assert.Equal(1, reconnected);
+            Assert.Equal(ConnectionController.NetworkState.Connected, controller.CurrentState);
+            Assert.True(logins > 0);
+        }
+
+        [Fact]
+        public void OnlineStartBeginsTheDayAndTheSessionOutlivesStartup()
+        {
+            var login = StartGame(StartServer());
+            RunUntil(() => login.IsDone);
+            Assert.True(BagManager.Instance.UnlockItemDictionary.ContainsKey("Avatar_01"));
+
+            var startup = UnityEngine.Object.FindObjectOfType<StartupController>();
+            RunUntil(() => startup.ShowStartGameButton);
+            startup.StartGame.Execute();
+            EngineHost.Wait(3f);
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(ConnectionController.NetworkState.Connected, ConnectionController.Instance.CurrentState);
         }
 
         /// <summary>
