@@ -55,11 +55,16 @@ namespace ColorRoad.Tests
             return login;
         }
 
+        // Each frame takes at least a millisecond, so a simulated wait leaves the server's thread
+        // real time to answer.
         static void RunUntil(Func<bool> done, float seconds = 60f)
         {
             float end = Time.unscaledTime + seconds;
             while (!done() && Time.unscaledTime < end)
+            {
                 EngineHost.Frame();
+                Thread.Sleep(1);
+            }
         }
 
         [Fact]
