@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Gravity;
-using Gravity.DataBinding;
 using UnityEngine;
 
 /// <summary>
