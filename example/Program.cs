@@ -5,21 +5,18 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The host's part of the game: sets the engine's paths, registers the scene builders, loads the
-/// first scene (Startup, or the one --scene names) and runs the frame loop from commands read on
-/// standard input.
+/// Startup scene and runs the frame loop from commands read on standard input.
 /// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
         string save = "./save";
-        string scene = "Startup";
         for (int i = 0; i + 1 < args.Length; i++)
         {
             if (args[i] == "--save") save = args[i + 1];
-            if (args[i] == "--scene") scene = args[i + 1];
         }
-        Start(save, scene);
+        Start(save);
         var host = new CommandHost();
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
@@ -38,13 +35,13 @@ public static class Program
     /// What Unity does before the first scene: the data paths, the scenes in the build, the first
     /// scene loaded.
     /// </summary>
-    public static void Start(string savePath, string firstScene = "Startup")
+    public static void Start(string savePath)
     {
         Application.persistentDataPath = Path.GetFullPath(savePath);
         Directory.CreateDirectory(Application.persistentDataPath);
         Application.streamingAssetsPath = RepoPath("src/StreamingAssets");
         Scenes.RegisterAll();
-        SceneManager.LoadScene(firstScene);
+        SceneManager.LoadScene("Startup");
         EngineHost.Frame();
     }
 

@@ -49,7 +49,7 @@ public static class StartupScene
         data.dataList = DataTables.Items
             .Select(t => new DataPreloadTask.DataItem { path = t[0], typeName = t[1] }).ToList();
         var sceneLoading = Task<SceneLoadingTask>();
-        sceneLoading.sceneName = "MainMenu";
+        sceneLoading.sceneName = "StartLogin";
         sceneLoading.enableDebug = true;
         var login = Task<GameLogin>();
         login.loadingTask = sceneLoading;

@@ -50,19 +50,11 @@ namespace ColorRoad.Tests
             Assert.Equal("Startup", SceneManager.GetActiveScene().name);
 
             Startup.StartGame.Execute();
-            EngineHost.Wait(3);
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-        }
-
-        [Fact]
-        public void StartLogin_LoadsTheMainMenuWithItsProgress()
-        {
-            Program.Start(save);
-            SceneManager.LoadScene("StartLogin");
             EngineHost.Frames(2);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StartLogin>());
+            Assert.Equal("StartLogin", SceneManager.GetActiveScene().name);
+            Assert.InRange(UnityEngine.Object.FindObjectOfType<StartLogin>().Progress, 0.1f, 1f);
 
-            EngineHost.Wait(2);
+            EngineHost.Wait(3);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
