@@ -101,7 +101,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
 	void ChangeToOffline ()
 	{
 		// Every failure path ends here, so IsDone becomes true and the startup queue moves on with
-		// the network disabled.
+		// the network disabled and no network timeout left running.
+		StopTimeout ();
 		CurrentState = State.EnterGame;
         LocalServerService.Instance.BeginGame();
         // Network is disabled before Disconnect.
@@ -124,8 +125,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
 
 	void OnConnected ()
 	{
-		// The version request gets a NetworkTimeout (10 s) guard; only a successful login or the
-		// version box calls StopTimeout, so a failed create or login leaves it running.
+		// The version request gets a NetworkTimeout (10 s) guard; a successful login, the version
+		// box or the switch to offline stops it.
 		CurrentState = State.CheckVersion;
 		ClientNetworkService.Instance.ServerService.GetServerVersion ();
 		StartTimeout (() => OnNetworkTimeout ());

@@ -136,6 +136,34 @@ namespace ColorRoad.Tests
         }
 
         /// <summary>
+        /// A refused account goes offline once: the version request's timeout does not begin the
+        /// offline game a second time.
+        /// </summary>
+        [Fact]
+        public void FailedAccountCreationGoesOfflineOnce()
+        {
+            var peer = new NetServer(new NetPeerConfiguration("ColorRoad") { LocalAddress = IPAddress.Loopback });
+            peer.Start();
+            int pushes = 0;
+            Action<NetBuffer> onPush = b => pushes++;
+            try
+            {
+                var login = StartGame(peer.Port);
+                RunUntil(() => ConnectionController.Instance != null && ConnectionController.Instance.CurrentState == ConnectionController.NetworkState.Connected);
+                ClientService.Instance.PushPlayerDataEvent += onPush;
+                ClientNetworkService.Instance.RaiseReplyCreateAccountEvent(AccountResult.InvalidUsername);
+                Assert.True(login.IsDone);
+                EngineHost.Wait(11f);
+                Assert.Equal(1, pushes);
+            }
+            finally
+            {
+                ClientService.Instance.PushPlayerDataEvent -= onPush;
+                peer.Shutdown("done");
+            }
+        }
+
+        /// <summary>
         /// The server goes away after a login and every connect attempt fails fast (Disconnected):
         /// the attempts stop with the connectRetry-th reconnection timeout, not long after.
         /// </summary>
