@@ -117,8 +117,14 @@ namespace ColorRoad.Tests
             }
         }
 
-        [Fact]
-        public void NoServerGoesOfflineAfterTheTimeout()
+        /// <summary>
+        /// With no server the login goes offline after one timeout, also when a reconnect starts
+        /// another attempt while the first is pending.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void NoServerGoesOfflineAfterTheTimeout(bool reconnect)
         {
             int port = StartServer();
             server.Stop();
@@ -127,7 +133,10 @@ namespace ColorRoad.Tests
             RunUntil(() => ConnectionController.Instance != null && ConnectionController.Instance.CurrentState == ConnectionController.NetworkState.Connecting);
             ConnectionController.Instance.ConnectionTimeout += () => timeouts++;
             float start = Time.unscaledTime;
+            if (reconnect)
+                ConnectionController.Instance.Reconnect();
             RunUntil(() => login.IsDone);
+            EngineHost.Wait(1f);
 
             Assert.Equal(1, timeouts);
             Assert.True(Time.unscaledTime - start >= ConnectionController.Instance.connectTimeout - 0.1f);
