@@ -69,6 +69,7 @@ public class DownloadConfigTask : MonoBehaviour, ITask {
         {
             logger.Warn("Failed to download config.");
         }
+        download.Dispose();
         if (config != null)
         {
             logger.Info("Download config success. config={0}", config.ToJson());

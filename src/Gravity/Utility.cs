@@ -24,8 +24,10 @@ namespace Gravity
         {
             byte[] b = new byte[4];
 
-            RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(b);
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(b);
+            }
 
             int r = BitConverter.ToInt32(b, 0);
             return r;

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task<string> request;
@@ -52,6 +52,10 @@ namespace UnityEngine
         string fileText;
 
         public string text { get { return !isDone ? "" : fileText ?? request.Result ?? ""; } }
+
+        public void Dispose()
+        {
+        }
 
         public override bool keepWaiting
         {

@@ -348,10 +348,10 @@ namespace Gravity.ColorRoad
                         SpendUnlockCost(sceneAssetData.UnlockItemID, sceneAssetData.UnlockType, itemID);
                     }
                     break;
-                // Breaks with nothing spent or added, yet it still falls through to the save and a
-                // Success reply.
+                // Nothing unlocks a game scene here, so it is refused like an unknown type.
                 case ItemType.GameScene:
-                    break;
+                    this.clientService.RaiseReplyUnlockItemsEvent(InventoryResult.InvalidItemType);
+                    return;
                 case ItemType.Building:
                     {
                         var buildingData = gameData.GetAssetsData(itemID);
@@ -681,9 +681,8 @@ namespace Gravity.ColorRoad
                 }
                 else
                 {
-                    // The helper fills tempList, which is then appended. This assumes the list was
-                    // empty, since this branch is only taken after the list was cleared.
-                    RandomVirtualIndex(4, 200, ref tempList);
+                    // The helper tops the saved list up to four, adding no head it already holds.
+                    RandomVirtualIndex(4, 200, ref player.VirtualHeadIcons.headIconsIndex);
                 }
 
                 player.VirtualHeadIcons.headIconsIndex.AddRange(tempList);
