@@ -242,8 +242,8 @@ public class GameAudioManager : BindableMonoBehaviour
             percentage = (Time.realtimeSinceStartup - startTime) / duration;
             a1Towards = percentage * a1Volume;
             a2Towards = percentage * (destVolume - a2Volume);
-            a1.volume = Mathf.Clamp(0.0f, (a1Volume - a1Towards) * tempScale, v1);
-            a2.volume = Mathf.Clamp(0.0f, (a2Towards + a2Volume) * tempScale, v1);
+            a1.volume = Mathf.Clamp((a1Volume - a1Towards) * tempScale, 0.0f, v1);
+            a2.volume = Mathf.Clamp((a2Towards + a2Volume) * tempScale, 0.0f, v1);
             yield return null;
         }
 
@@ -674,7 +674,10 @@ public class GameAudioManager : BindableMonoBehaviour
 		if (string.IsNullOrEmpty (audioName)) {
 			return; 
 		}
-        PlayMultipleAudio(audioName, owner);
+        if (play)
+            PlayMultipleAudio(audioName, owner);
+        else
+            StopMultipleAudio(audioName, owner);
 	}
 
     public void PlaySingleAudio(string audioName)

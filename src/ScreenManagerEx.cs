@@ -633,9 +633,10 @@ public class ScreenManagerEx : MonoBehaviour
             return false;
 
         MenuPanelItem itemA = null;
-        // Physic exit the openList
-        foreach (var item in openList)
+        // Physic exit the openList, from the top panel down
+        for (int i = openList.Count - 1; i >= 0; i--)
         {
+            var item = openList[i];
             if (item.menuPanelItem == null)
                 continue;
 

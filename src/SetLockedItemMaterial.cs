@@ -20,7 +20,7 @@ public class SetLockedItemMaterial : MonoBehaviour
         {
             for (int i = 0; i < configs.Length; i++)
             {
-                configs[i].meshRenderer.sharedMaterials = specialMaterials;
+                configs[i].meshRenderer.sharedMaterials = configs[i].specialMaterials;
             }
         }
         else
@@ -47,13 +47,13 @@ public class SetLockedItemMaterial : MonoBehaviour
             configs[i].meshRenderer = rederers[i];
             configs[i].originalMaterial = rederers[i].sharedMaterials;
 
-            // Rebuilt for each renderer, so the last renderer's slot count decides the length used
-            // for all renderers.
+            // Rebuilt for each renderer with its own slot count, and kept in its config.
             specialMaterials = new Material[configs[i].originalMaterial.Length];
             for (int j = 0; j < specialMaterials.Length; j++)
             {
                 specialMaterials[j] = specialMaterial;
             }
+            configs[i].specialMaterials = specialMaterials;
         }
     }
 
@@ -62,5 +62,6 @@ public class SetLockedItemMaterial : MonoBehaviour
     {
         public Renderer meshRenderer;
         public Material[] originalMaterial;
+        public Material[] specialMaterials;
     }
 }

@@ -43,7 +43,7 @@ public class SetMaterial : MonoBehaviour
         {
             for (int i = 0; i < configs.Length; i++)
             {
-                configs[i].meshRenderer.sharedMaterials = specialMaterials;
+                configs[i].meshRenderer.sharedMaterials = configs[i].specialMaterials;
             }
         }
         else
@@ -79,13 +79,14 @@ public class SetMaterial : MonoBehaviour
             configs[i].meshRenderer = rederers[i];
             configs[i].originalMaterial = rederers[i].sharedMaterials;
 
-            // Same as in SetLockedItemMaterial: the last renderer's slot count sets the special
-            // array's length.
+            // Same as in SetLockedItemMaterial: each renderer keeps a special array of its own
+            // slot count.
             specialMaterials = new Material[configs[i].originalMaterial.Length];
             for (int j = 0; j < specialMaterials.Length; j++)
             {
                 specialMaterials[j] = specialMaterial;
             }
+            configs[i].specialMaterials = specialMaterials;
         }
     }
 
@@ -94,5 +95,6 @@ public class SetMaterial : MonoBehaviour
     {
         public Renderer meshRenderer;
         public Material[] originalMaterial;
+        public Material[] specialMaterials;
     }
 }

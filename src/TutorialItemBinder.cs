@@ -395,9 +395,13 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
     void OnEnable()
     {
         // Before Init there are no bindings or camera yet, so enabling only re-registers after the
-        // first initialisation.
+        // first initialisation; a first-child node disabled while it waited (after Start) waits again.
         if (!init)
+        {
+            if (onlyApplyFirstChild && dataContext != null)
+                StartCoroutine(AsynInit());
             return;
+        }
         if (registerSuccess)
             return;
 

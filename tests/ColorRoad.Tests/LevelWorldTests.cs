@@ -248,6 +248,32 @@ namespace ColorRoad.Tests
             Assert.True(cone.transform.position.y < 0f);
         }
 
+        // Each child renderer gets the locked or special material in every one of its own slots.
+        [Fact]
+        public void LockedAndSpecialMaterialsFillEachRenderersSlots()
+        {
+            var item = new GameObject("Item");
+            var wide = new GameObject("Wide").AddComponent<MeshRenderer>();
+            wide.transform.SetParent(item.transform);
+            wide.sharedMaterials = new[] { new Material(), new Material() };
+            var narrow = new GameObject("Narrow").AddComponent<MeshRenderer>();
+            narrow.transform.SetParent(item.transform);
+            narrow.sharedMaterial = new Material();
+            var locked = item.AddComponent<SetLockedItemMaterial>();
+            locked.specialMaterial = new Material { name = "Locked" };
+            locked.Init();
+            var special = item.AddComponent<SetMaterial>();
+            special.specialMaterial = new Material { name = "Special" };
+            special.Init();
+
+            locked.SetLockedMaterial(true);
+            Assert.Equal(new[] { "Locked", "Locked" }, wide.sharedMaterials.Select(m => m.name));
+            Assert.Equal(new[] { "Locked" }, narrow.sharedMaterials.Select(m => m.name));
+            special.SetSpecialMaterial(true);
+            Assert.Equal(new[] { "Special", "Special" }, wide.sharedMaterials.Select(m => m.name));
+            Assert.Equal(new[] { "Special" }, narrow.sharedMaterials.Select(m => m.name));
+        }
+
         // It wanders noTargetTime (3 s; held in place here), chases the nearest smaller hole for
         // up to 3 s, then picks the other, though an item it saw has gone back to its pool.
         [Fact]

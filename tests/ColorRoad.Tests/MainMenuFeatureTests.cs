@@ -171,6 +171,17 @@ namespace ColorRoad.Tests
             Assert.True(click.isPlaying);
         }
 
+        [Fact]
+        public void MultipleAudioWithPlayFalseStopsTheOwnersSound()
+        {
+            var click = Audio.transform.Cast<Transform>().First(t => t.name == MainMenuFeatures.ButtonClick).GetComponent<AudioSource>();
+            var owner = new object();
+            Audio.PlayMultipleAudio(MainMenuFeatures.ButtonClick, owner, true);
+            Assert.True(click.isPlaying);
+            Audio.PlayMultipleAudio(MainMenuFeatures.ButtonClick, owner, false);
+            Assert.False(click.isPlaying);
+        }
+
         /// <summary>
         /// The menu starts a round: the power-up box, a video for ScaleUp, the search box, then City
         /// with the menu's scene assets and the player at ScaleUp's level.
