@@ -115,7 +115,10 @@ public class ElementSpawnManager : MonoBehaviour
         {
             // Solo mode registers every prefab in one frame and fills each spawn unit once, with
             // no timed loop.
-            SyncRegisterPrefabInPool();
+            if (redirectManager == null)
+            {
+                SyncRegisterPrefabInPool();
+            }
             SpawnItems();
         }
     }
@@ -232,6 +235,10 @@ public class ElementSpawnManager : MonoBehaviour
     /// <returns></returns>
     public GameObject GetCurrentPrefab()
     {
+        if (redirectManager != null)
+        {
+            return redirectManager.GetCurrentPrefab();
+        }
         if (validPrefabContainer.Count == 0)
         {
             return null;

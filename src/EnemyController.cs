@@ -94,9 +94,12 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
     protected override void OnUpdate()
     {
         // Before the round starts, the AI only picks targets and does not move.
-        if (!roundTimer.isStart && targetItem == null)
+        if (!roundTimer.isStart)
         {
-            GetNewTarget();
+            if (targetItem == null)
+            {
+                GetNewTarget();
+            }
             return;
         }
 

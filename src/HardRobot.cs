@@ -108,7 +108,7 @@ public class HardRobot : BaseRobot
                 // Hitting the map edge ends the chase early.
                 bool clampEdge = ClampEdge(ref target);
 
-                if (clampEdge || changeTargetTimer - Time.time < 0)
+                if (clampEdge || attackTimer - Time.time < 0)
                 {
                     // Players get a separate lock range so robots do not all chase the player at
                     // once.

@@ -153,7 +153,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         // moves on, going back to 0 after the last one.
         if (targetDir.sqrMagnitude < 0.15f)
         {
-            transform.position = tempPos;
+            movement = tempPos;
 
             theNextRoadPointIndex++;
             if (theNextRoadPointIndex >= roadRositions.Length)

@@ -21,10 +21,11 @@ public class Tornado : PlayerController, IPositionMonitorTarget
         holeSize = originalHoleSize * holeItemData.HoleScale;
         moveSpeed = tornadoSpeed;
         currentDuration = Random.Range(moveDuration.x, moveDuration.y);
-        // A random horizontal direction; after y is zeroed the vector is not normalised, so actual
-        // speed varies per heading.
+        // A random horizontal direction, normalised after y is zeroed so every heading moves at
+        // the same speed.
         currentDirection = Random.onUnitSphere;
         currentDirection.y = 0;
+        currentDirection = currentDirection.normalized;
 
         playerName = "龙卷风";
     }
@@ -68,6 +69,7 @@ public class Tornado : PlayerController, IPositionMonitorTarget
             currentDuration = Random.Range(moveDuration.x, moveDuration.y);
             currentDirection = Random.onUnitSphere;
             currentDirection.y = 0;
+            currentDirection = currentDirection.normalized;
         }
     }
 

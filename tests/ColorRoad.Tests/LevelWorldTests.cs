@@ -287,6 +287,28 @@ namespace ColorRoad.Tests
             Assert.Equal(100f, robot.transform.position.x, 3);
         }
 
+        // Held in place until its lock on the bait (3 to 6 s) runs out, it then locks the smaller
+        // hole nearby and chases it for its attack time (5 to 10 s from that lock).
+        [Fact]
+        public void HardRobotChasesASmallerHoleItLocked()
+        {
+            Load();
+            var robot = LevelWorld.Robot("Hunter", new Vector3(100f, 0f, 100f));
+            var prey = LevelWorld.Enemy("Prey", new Vector3(100f, 0f, 106f));
+            robot.attackWeight = 0f;
+            LevelWorld.Item<UnrevivableItemInfo>("Bait", new Vector3(100f, 0f, 90f), 1, 5, null);
+            EngineHost.Frame();
+            prey.enabled = false;
+            robot.ExpUp(20);
+            float speed = robot.moveSpeed;
+            robot.moveSpeed = 0f;
+            EngineHost.Wait(6.1f);
+            robot.moveSpeed = speed;
+            EngineHost.Wait(1.5f);
+
+            Assert.True(prey.IsDead);
+        }
+
         [Fact]
         public void HardRobotFleesFromABiggerHoleAndStaysInTheMap()
         {
@@ -391,11 +413,23 @@ namespace ColorRoad.Tests
             pool.spawnManager = manager;
             manager.pool = pool;
             manager.soloMode = true;
-            manager.prefabConfigs = new[] { new ElementSpawnManager.PrefabConfig { prefab = prefab, maxCount = 2 } };
+            manager.prefabConfigs = new[] { new ElementSpawnManager.PrefabConfig { prefab = prefab, maxCount = 4 } };
             manager.spawnUnitsList = new List<BaseSpawnUnit> { unit };
+            // A solo manager redirected to this one fills its unit from the same pool.
+            var redirected = new GameObject("TestRedirected").AddComponent<ElementSpawnManager>();
+            var other = new GameObject("TestUnit2").AddComponent<StandingItemRevive>();
+            new GameObject("Q0").transform.SetParent(other.transform);
+            new GameObject("Q1").transform.SetParent(other.transform);
+            other.GetPositions();
+            other.maxCount = 2;
+            redirected.pool = pool;
+            redirected.soloMode = true;
+            redirected.redirectManager = manager;
+            redirected.spawnUnitsList = new List<BaseSpawnUnit> { other };
             EngineHost.Frame();
 
-            // The unit took both copies for its first two positions; none is left to choose.
+            // Each unit took two copies for its first two positions; none is left to choose.
+            Assert.Equal(new[] { true, true }, F<bool[]>(other, "isTakenOver"));
             Assert.Null(manager.GetCurrentPrefab());
             var infos = unit.revivePositions.Select(p => GameObject.FindObjectsOfType<StandingReviveItemInfo>().FirstOrDefault(i => i.transform.position == p.position && i.name.StartsWith("Crate"))).ToArray();
             Assert.NotNull(infos[0]);
