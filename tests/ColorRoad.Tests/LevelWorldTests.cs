@@ -12,7 +12,7 @@ using Xunit;
 namespace ColorRoad.Tests
 {
     /// <summary>
-    /// The level's world (issue 9) in the round scenes that LevelWorld fills: holes, tornado,
+    /// The level's world in the round scenes that LevelWorld fills: holes, tornado,
     /// items, spawning and pools, after the offline login has made the player's data.
     /// </summary>
     public class LevelWorldTests : IDisposable

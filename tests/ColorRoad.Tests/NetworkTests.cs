@@ -12,7 +12,7 @@ using Server = GameServer::GameServer.Server;
 namespace ColorRoad.Tests
 {
     /// <summary>
-    /// The online login (issue 5): the example's Startup scene with GameLogin pointed at the server
+    /// The online login: the example's Startup scene with GameLogin pointed at the server
     /// stand-in, started in-process on 127.0.0.1.
     /// </summary>
     public class NetworkTests : IDisposable

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (UnityEngine.Assertions.Assert): the first commit imports the
+// Plain stand-in for the Unity engine (UnityEngine.Assertions.Assert): the game imports the
 // namespace but calls no member.
 namespace UnityEngine.Assertions
 {
