@@ -62,35 +62,32 @@ namespace Gravity.ColorRoad {
         /// that reply unhandled, or sends it to the wrong reader.
         /// </summary>
         private void RegisterHandlers () {
-            RegisterHandler(39017, this.ReplyCreateAccount);
-            RegisterHandler(60295, this.ReplyLogin);
-            RegisterHandler(46145, this.ReplyLogout);
-            RegisterHandler(55608, this.ReplyReconnect);
-            RegisterHandler(23190, this.ReplyGetServerVersion);
-            RegisterHandler(38905, this.ReplySetUsername);
-            RegisterHandler(17426, this.ReplySetUserIcon);
-            RegisterHandler(55331, this.ReplySetPlayerLevel);
-            RegisterHandler(49423, this.ReplySetDeviceToken);
-            RegisterHandler(6290, this.ReplySetPlatformInfo);
-            RegisterHandler(47000, this.PushAccountData);
-            RegisterHandler(29861, this.PushGameStateData);
-            RegisterHandler(18766, this.PushMailboxData);
-            RegisterHandler(18156, this.PushSocialData);
-            RegisterHandler(58754, this.PushSystemEvent);
+            RegisterHandler(ClientServiceMsgType.ReplyCreateAccount, this.ReplyCreateAccount);
+            RegisterHandler(ClientServiceMsgType.ReplyLogin, this.ReplyLogin);
+            RegisterHandler(ClientServiceMsgType.ReplyLogout, this.ReplyLogout);
+            RegisterHandler(ClientServiceMsgType.ReplyReconnect, this.ReplyReconnect);
+            RegisterHandler(ClientServiceMsgType.ReplyGetServerVersion, this.ReplyGetServerVersion);
+            RegisterHandler(ClientServiceMsgType.ReplySetUsername, this.ReplySetUsername);
+            RegisterHandler(ClientServiceMsgType.ReplySetUserIcon, this.ReplySetUserIcon);
+            RegisterHandler(ClientServiceMsgType.ReplySetPlayerLevel, this.ReplySetPlayerLevel);
+            RegisterHandler(ClientServiceMsgType.ReplySetDeviceToken, this.ReplySetDeviceToken);
+            RegisterHandler(ClientServiceMsgType.ReplySetPlatformInfo, this.ReplySetPlatformInfo);
+            RegisterHandler(ClientServiceMsgType.PushAccountData, this.PushAccountData);
+            RegisterHandler(ClientServiceMsgType.PushGameStateData, this.PushGameStateData);
+            RegisterHandler(ClientServiceMsgType.PushMailboxData, this.PushMailboxData);
+            RegisterHandler(ClientServiceMsgType.PushSocialData, this.PushSocialData);
+            RegisterHandler(ClientServiceMsgType.PushSystemEvent, this.PushSystemEvent);
 
-            RegisterHandler(55693, this.ReplyReadMail);
-            RegisterHandler(8785, this.ReplySendServiceMail);
+            RegisterHandler(ClientServiceMsgType.ReplyReadMail, this.ReplyReadMail);
+            RegisterHandler(ClientServiceMsgType.ReplySendServiceMail, this.ReplySendServiceMail);
 
-            RegisterHandler(1391, this.ReplyDownloadCloudDocument);
-            RegisterHandler(50946, this.ReplyUploadCloudDocument);
-            RegisterHandler(15988, this.ReplySyncCloudDocument);
+            RegisterHandler(ClientServiceMsgType.ReplyDownloadCloudDocument, this.ReplyDownloadCloudDocument);
+            RegisterHandler(ClientServiceMsgType.ReplyUploadCloudDocument, this.ReplyUploadCloudDocument);
+            RegisterHandler(ClientServiceMsgType.ReplySyncCloudDocument, this.ReplySyncCloudDocument);
         }
 
-        /// <summary>
-        /// This narrows the id to ushort, so every id above must fit in 0 to 65535.
-        /// </summary>
-        void RegisterHandler(ushort msgType, NetworkMessageDelegate handler) {
-            handlers.RegisterHandler(msgType, handler);
+        void RegisterHandler(ClientServiceMsgType msgType, NetworkMessageDelegate handler) {
+            handlers.RegisterHandler((ushort)msgType, handler);
         }
 
         #region Reply

@@ -148,30 +148,30 @@ namespace Gravity.ColorRoad
         private void RegisterHandlers()
         {
             // Errors come on their own message type, apart from the per-request result codes.
-            RegisterHandler(12565, NotifyError);
-            RegisterHandler(39017, ReplyCreateAccount);
-            RegisterHandler(60295, ReplyLogin);
-            RegisterHandler(46145, ReplyLogout);
-            RegisterHandler(38905, ReplySetUsername);
-            RegisterHandler(17426, ReplySetUserIcon);
-            RegisterHandler(10033, PushPlayerData);
-            RegisterHandler(65508, PushInventoryData);
-            RegisterHandler(27345, PushStateData);
-            RegisterHandler(14982, ReplyGameOverSettlement);
-            RegisterHandler(44173, ReplyUnlockItems);
-            RegisterHandler(31116, ReplySelectPlayerAvatar);
-            RegisterHandler(26179, ReplyClaimNormalReward);
-            RegisterHandler(19462, ReplySetTutorialState);
-            RegisterHandler(17161, ReplyGetTutorialState);
-            RegisterHandler(16462, ReplySetTutorialFlag);
-            RegisterHandler(20314, ReplyGetTutorialFlag);
-            RegisterHandler(53863, ReplyChangePlayerFlag);
-            RegisterHandler(17744, ReplySoloGameOverSettlement);
-            RegisterHandler(34078, ReplyBattleRoyaleStatistic);
-            RegisterHandler(3026, ReplyClaimDailyReward);
-            RegisterHandler(318, ReplyClaimTermlyReward);
-            RegisterHandler(63914, ReplyRefreshTermlyState);
-            RegisterHandler(40935, ReplyRandomVirtualHead);
+            RegisterHandler(ClientServiceMsgType.NotifyError, NotifyError);
+            RegisterHandler(ClientServiceMsgType.ReplyCreateAccount, ReplyCreateAccount);
+            RegisterHandler(ClientServiceMsgType.ReplyLogin, ReplyLogin);
+            RegisterHandler(ClientServiceMsgType.ReplyLogout, ReplyLogout);
+            RegisterHandler(ClientServiceMsgType.ReplySetUsername, ReplySetUsername);
+            RegisterHandler(ClientServiceMsgType.ReplySetUserIcon, ReplySetUserIcon);
+            RegisterHandler(ClientServiceMsgType.PushPlayerData, PushPlayerData);
+            RegisterHandler(ClientServiceMsgType.PushInventoryData, PushInventoryData);
+            RegisterHandler(ClientServiceMsgType.PushStateData, PushStateData);
+            RegisterHandler(ClientServiceMsgType.ReplyGameOverSettlement, ReplyGameOverSettlement);
+            RegisterHandler(ClientServiceMsgType.ReplyUnlockItems, ReplyUnlockItems);
+            RegisterHandler(ClientServiceMsgType.ReplySelectPlayerAvatar, ReplySelectPlayerAvatar);
+            RegisterHandler(ClientServiceMsgType.ReplyClaimNormalReward, ReplyClaimNormalReward);
+            RegisterHandler(ClientServiceMsgType.ReplySetTutorialState, ReplySetTutorialState);
+            RegisterHandler(ClientServiceMsgType.ReplyGetTutorialState, ReplyGetTutorialState);
+            RegisterHandler(ClientServiceMsgType.ReplySetTutorialFlag, ReplySetTutorialFlag);
+            RegisterHandler(ClientServiceMsgType.ReplyGetTutorialFlag, ReplyGetTutorialFlag);
+            RegisterHandler(ClientServiceMsgType.ReplyChangePlayerFlag, ReplyChangePlayerFlag);
+            RegisterHandler(ClientServiceMsgType.ReplySoloGameOverSettlement, ReplySoloGameOverSettlement);
+            RegisterHandler(ClientServiceMsgType.ReplyBattleRoyaleStatistic, ReplyBattleRoyaleStatistic);
+            RegisterHandler(ClientServiceMsgType.ReplyClaimDailyReward, ReplyClaimDailyReward);
+            RegisterHandler(ClientServiceMsgType.ReplyClaimTermlyReward, ReplyClaimTermlyReward);
+            RegisterHandler(ClientServiceMsgType.ReplyRefreshTermlyState, ReplyRefreshTermlyState);
+            RegisterHandler(ClientServiceMsgType.ReplyRandomVirtualHead, ReplyRandomVirtualHead);
         }
 
         private void NotifyError(NetIncomingMessage im)
@@ -574,12 +574,12 @@ namespace Gravity.ColorRoad
         }
 
         /// <summary>
-        /// Thin wrapper so each entry in RegisterHandlers only gives the type number and the reader
+        /// Thin wrapper so each entry in RegisterHandlers only gives the message type and the reader
         /// method.
         /// </summary>
-        private void RegisterHandler(ushort msgType, NetworkMessageDelegate handler)
+        private void RegisterHandler(ClientServiceMsgType msgType, NetworkMessageDelegate handler)
         {
-            handlers.RegisterHandler(msgType, handler);
+            handlers.RegisterHandler((ushort)msgType, handler);
         }
     }
 }
