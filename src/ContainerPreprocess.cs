@@ -61,7 +61,7 @@ public class ContainerPreprocess : MonoBehaviour
         foreach(GameObject go in list)
         {
             RectTransform rt = go.transform as RectTransform;
-            GameObject prefab = GameObject.Instantiate(replacePrefab) as GameObject;
+            GameObject prefab = GameObject.Instantiate(replacePrefab);
             prefab.name = replacePrefab.name + index;
             RectTransform rtp = prefab.transform as RectTransform;
             prefab.transform.SetParent(content);

@@ -76,7 +76,7 @@ public class DataPreloadTask : MonoBehaviour, ITask
         {
             var item = dataList[i];
             yield return StartCoroutine(LoadFromAssetBundle(item));
-            progress = (float)i / (float)dataList.Count;
+            progress = (float)i / dataList.Count;
             yield return null;
         }
         progress = 1;

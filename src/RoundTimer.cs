@@ -94,7 +94,7 @@ public class RoundTimer : MonoBehaviour
             }
             // Updated after the display calls, so the checks above compare against the previous
             // second.
-            remainingTime = (int)temp;
+            remainingTime = temp;
         }
         else
         {

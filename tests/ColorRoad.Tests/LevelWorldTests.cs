@@ -155,7 +155,7 @@ namespace ColorRoad.Tests
             player.ExpUp(20);
             player.ExpUp(30);
             var at = new Vector3(offset, 0f, 0f);
-            PlayerController prey = robot ? (PlayerController)LevelWorld.Robot("Prey", at) : LevelWorld.Enemy("Prey", at);
+            PlayerController prey = robot ? LevelWorld.Robot("Prey", at) : LevelWorld.Enemy("Prey", at);
             EngineHost.Frame();
             prey.enabled = false;
             for (int i = 0; i < levelUps; i++)

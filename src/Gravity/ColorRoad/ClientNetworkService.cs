@@ -161,23 +161,19 @@ namespace Gravity.ColorRoad {
         /// position for the subscribers called after it.
         /// </summary>
         private void PushAccountData(NetIncomingMessage im) {
-            var buf = im as NetBuffer;
-            PushAccountDataEvent?.Invoke(buf);
+            PushAccountDataEvent?.Invoke(im);
         }
 
         private void PushGameStateData(NetIncomingMessage im) {
-            var buf = im as NetBuffer;
-            PushGameStateDataEvent?.Invoke(buf);
+            PushGameStateDataEvent?.Invoke(im);
         }
 
         private void PushMailboxData(NetIncomingMessage im) {
-            var buf = im as NetBuffer;
-            PushMailboxDataEvent?.Invoke(buf);
+            PushMailboxDataEvent?.Invoke(im);
         }
 
         private void PushSocialData(NetIncomingMessage im) {
-            var buf = im as NetBuffer;
-            PushSocialDataEvent?.Invoke(buf);
+            PushSocialDataEvent?.Invoke(im);
         }
 
         /// <summary>
