@@ -55,8 +55,7 @@ public class ConstantContainerControlBinder : MonoBehaviour, IViewFactory
     /// </summary>
     public GameObject CreateViewItem()
     {
-        GameObject view = null;
-        view = preprocess.GetViewItem();
+        GameObject view = preprocess.GetViewItem();
         view.transform.SetParent(container, false);
         return view;
 

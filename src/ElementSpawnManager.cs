@@ -193,8 +193,7 @@ public class ElementSpawnManager : MonoBehaviour
             {
                 continue;
             }
-            bool ret = currentSpawnUnit.TrySpawnItem(currentSelectPrefab, pool, this);
-            if (ret)
+            if (currentSpawnUnit.TrySpawnItem(currentSelectPrefab, pool, this))
             {
                 currentSelectPrefab = null;
                 // Only a successful spawn moves on to the next unit and clears the prefab so a new

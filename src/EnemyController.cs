@@ -441,7 +441,6 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
         }
         float minMagnitude = float.MaxValue;
         IItemsDataInfo tempItem = null;
-        Vector3 tempPosiiton = Vector3.zero;
 
         holeTargets.Clear();
         for (int i = 0; i < eatableTargets.Count; i++)
@@ -471,7 +470,6 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
                 {
                     minMagnitude = sqrMagnitude;
                     tempItem = item as IItemsDataInfo;
-                    tempPosiiton = position;
                 }
             }
         }
@@ -487,7 +485,6 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
                 {
                     minMagnitude = sqrMagnitude;
                     tempItem = item;
-                    tempPosiiton = position;
                 }
             }
         }

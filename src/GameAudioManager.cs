@@ -428,7 +428,7 @@ public class GameAudioManager : BindableMonoBehaviour
 
         if (a1 != null)
         {
-            a1.volume = targetVolume; ;
+            a1.volume = targetVolume;
         }
     }
 
@@ -443,8 +443,7 @@ public class GameAudioManager : BindableMonoBehaviour
         List<string> ALNUM = new List<string>();
         foreach (string j in pattern)
         {
-            var pathFile = Directory.GetFiles(commonPath, j);
-            ALNUM.AddRange(pathFile);
+            ALNUM.AddRange(Directory.GetFiles(commonPath, j));
         }
         // Sorted so the generated file stays in a stable order between runs.
         ALNUM.Sort();
@@ -453,8 +452,7 @@ public class GameAudioManager : BindableMonoBehaviour
         List<string> ELNUM = new List<string>();
         foreach (string j in pattern)
         {
-            var pathFile = Directory.GetFiles(inGamePath, j);
-            ELNUM.AddRange(pathFile);
+            ELNUM.AddRange(Directory.GetFiles(inGamePath, j));
         }
         ELNUM.Sort();
         LanguageFile.Add(AudioUsage.InGameAudio, ELNUM);
@@ -462,8 +460,7 @@ public class GameAudioManager : BindableMonoBehaviour
         List<string> HLNUM = new List<string>();
         foreach (string j in pattern)
         {
-            var pathFile = Directory.GetFiles(mainMenuPath, j);
-            HLNUM.AddRange(pathFile);
+            HLNUM.AddRange(Directory.GetFiles(mainMenuPath, j));
         }
         HLNUM.Sort();
         LanguageFile.Add(AudioUsage.MainMenuAudio, HLNUM);
@@ -539,7 +536,7 @@ public class GameAudioManager : BindableMonoBehaviour
         }
 
         //不和當前bgm重播
-        if ((loopBgm as AudioSource).name == dest)
+        if (loopBgm.name == dest)
         {
             return;
         }

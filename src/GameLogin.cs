@@ -234,10 +234,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
 		var config = MasterServer.Instance.currentConfig;
 		CurrentState = State.ConnectToServer;
 
-		var gameServer = config.gameServer;
-		var port = config.gameServerPort;
 		if (config.enableGameServer) {
-			NetworkCore.Instance.Init (gameServer, port);
+			NetworkCore.Instance.Init (config.gameServer, config.gameServerPort);
 		} else {
 			NetworkCore.Instance.Init ();
 		}

@@ -243,8 +243,7 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
                     initLevel = 3;
                     for (int i = 1; i < initLevel + 1; i++)
                     {
-                        HoleItemData temp = GameDataSet.Instance.GetHoleData(i, levelMode);
-                        initCameraUpRate += temp.CameraUpRate;
+                        initCameraUpRate += GameDataSet.Instance.GetHoleData(i, levelMode).CameraUpRate;
                     }
                     break;
                 case PowerUpType.SpeedUp:

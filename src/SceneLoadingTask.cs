@@ -31,8 +31,7 @@ public class SceneLoadingTask : MonoBehaviour, ITask
         {
             // With allowSceneActivation false, loading pauses at 0.9, so this is the "ready"
             // point.
-            var isDone = (async.progress >= 0.9f);
-            if(isDone && !done)
+            if(async.progress >= 0.9f && !done)
             { 
             if(enableDebug)
             {

@@ -399,7 +399,6 @@ public class ScreenManager : MonoBehaviour
         if (panelStateStack.Count <= 1)
             return;
 
-        string leaveStateName = panelStateStack.Peek();
         panelStateStack.Pop();
         string enterStateName = panelStateStack.Peek();
 

@@ -264,8 +264,7 @@ public class SoloGameViewModel : BindableMonoBehaviour
     public void UpdateProgress(float progress)
     {
         // Truncates to two decimals: 0.378 becomes 0.37.
-        int temp = (int)(progress * 100);
-        progress = temp * 0.01f;
+        progress = (int)(progress * 100) * 0.01f;
 
         if (!initialized)
         {

@@ -78,8 +78,7 @@ public class VerifyGameDoc : MonoBehaviour, ITask
 			// For reference types this is null, which StartTask reads as "no save".
 			return default(T);
 		}
-		var encryptionService = EncryptionService.Instance;
-		return SaveHelper.Load<T>(path, encryptionService);
+		return SaveHelper.Load<T>(path, EncryptionService.Instance);
 	}
 
 }

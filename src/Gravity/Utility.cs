@@ -29,8 +29,7 @@ namespace Gravity
                 rng.GetBytes(b);
             }
 
-            int r = BitConverter.ToInt32(b, 0);
-            return r;
+            return BitConverter.ToInt32(b, 0);
         }
 
         /// <summary>

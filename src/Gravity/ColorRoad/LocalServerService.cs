@@ -491,7 +491,6 @@ namespace Gravity.ColorRoad
                 return;
             }
 
-            var originGold = player.Gold;
             var day = player.SignInDays + 1;
 
             var maxDay = 0;
@@ -512,7 +511,7 @@ namespace Gravity.ColorRoad
                 return;
             }
 
-            var originGold2 = player.Gold;
+            var originGold = player.Gold;
 
             var dailyData = gameData.GetDailyRewardData(day);
             if (dailyData == null)
@@ -546,7 +545,7 @@ namespace Gravity.ColorRoad
                         else
                         {
                             //已经拥有物品,退出签到
-                            player.Gold = originGold2;
+                            player.Gold = originGold;
                             this.clientService.RaiseReplyClaimDailyRewardEvent(DailyRewardResult.AlreadyGainedAvatar, null);
                             return;
                         }
@@ -652,8 +651,6 @@ namespace Gravity.ColorRoad
 
         public void RandomVirtualHead()
         {
-            var tempList = new List<int>();
-            var data = new VirtualHeadData();
             {
                 foreach (var index in player.VirtualHeadIcons.headIconsIndex)
                 {
@@ -684,8 +681,6 @@ namespace Gravity.ColorRoad
                     // The helper tops the saved list up to four, adding no head it already holds.
                     RandomVirtualIndex(4, 200, ref player.VirtualHeadIcons.headIconsIndex);
                 }
-
-                player.VirtualHeadIcons.headIconsIndex.AddRange(tempList);
 
                 SavePlayer();
                 SyncPlayer();
@@ -997,7 +992,7 @@ namespace Gravity.ColorRoad
             this.clientService = ClientService.Instance;
 
             this.database = DatabaseService.Instance;
-            var isLoaded = this.database.Load();
+            this.database.Load();
             this.gameData = GameDataSet.Instance;
             this.gameData.Init();
             // Init is called a second time on the same instance.

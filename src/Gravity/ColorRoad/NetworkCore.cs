@@ -191,12 +191,10 @@ namespace Gravity.ColorRoad
             }
         }
 
-        public static IPAddress GetIPAddress(string ipv4)
+        public static IPAddress GetIPAddress(string host)
         {
-            string host = ipv4;
             // Accepts only literal IP addresses; a host name makes Parse throw.
-            IPAddress address = IPAddress.Parse(host);
-            return address;
+            return IPAddress.Parse(host);
         }
 
         private void ProcessDataMessage(NetIncomingMessage im)

@@ -42,8 +42,7 @@ namespace Gravity.ColorRoad
 		public IObjective FindWithTag(object tag)
 		{
 			// Tags are compared by reference, so only the same message object matches.
-			var task = this.objectiveList.Find(x => x.Tag == tag);
-			return task;
+			return this.objectiveList.Find(x => x.Tag == tag);
 		}
 	
 		public void PostEvent(KPIType type, int value)

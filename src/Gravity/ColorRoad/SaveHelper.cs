@@ -20,9 +20,7 @@ namespace Gravity.ColorRoad
         {
             // Load always expects the HMAC-suffixed layout written by Save, so files written by
             // SaveData (no trailer) fail verification here.
-            T data = LoadDataEx<T>(path, encryptionService);
-
-            return data;
+            return LoadDataEx<T>(path, encryptionService);
         }
 
         public static void Save(object obj, string path, EncryptionService encryptionService, JsonConverter enumConverter)
@@ -68,9 +66,7 @@ namespace Gravity.ColorRoad
 
                     string json = EncryptionService.DecryptString(encodedBytes, codec);
 
-                    T data = JsonExtension.FromJson<T>(json);
-
-                    return data;
+                    return JsonExtension.FromJson<T>(json);
                 }
             }
             catch (Exception)
@@ -93,9 +89,7 @@ namespace Gravity.ColorRoad
 
                     string json = encryptionService.DecodeString(encodedBytes);
 
-                    T data = JsonExtension.FromJson<T>(json);
-
-                    return data;
+                    return JsonExtension.FromJson<T>(json);
                 }
             }
             catch (Exception ex)
@@ -139,9 +133,7 @@ namespace Gravity.ColorRoad
 
                     string json = encryptionService.DecodeString(encodedBytes);
 
-                    T data = JsonExtension.FromJson<T>(json);
-
-                    return data;
+                    return JsonExtension.FromJson<T>(json);
                 }
             }
             catch (Exception ex)
