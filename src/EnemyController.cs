@@ -225,7 +225,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
     }
 
     // 随机运动
-    private void MoveToRandomPosition(float tempTime)
+    private void MoveToRandomPosition(float duration)
     {
         // 随机获取方向
         if (randomDirectionTimer == 0)
@@ -234,12 +234,12 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
             randomDirectionTimer += Time.deltaTime;
         }
         // 几帧内朝指定方向运动
-        else if (randomDirectionTimer < tempTime)
+        else if (randomDirectionTimer < duration)
         {
             Move(enemyRandomDirection);
             randomDirectionTimer += Time.deltaTime;
         }
-        else if (randomDirectionTimer >= tempTime)
+        else if (randomDirectionTimer >= duration)
         {
             randomDirectionTimer = 0;
             UpdateSearchRange();
@@ -440,7 +440,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
             return;
         }
         float minMagnitude = float.MaxValue;
-        IItemsDataInfo tempItem = null;
+        IItemsDataInfo nearestItem = null;
 
         holeTargets.Clear();
         for (int i = 0; i < eatableTargets.Count; i++)
@@ -469,7 +469,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
                                                  && !item.IsDead)
                 {
                     minMagnitude = sqrMagnitude;
-                    tempItem = item as IItemsDataInfo;
+                    nearestItem = item as IItemsDataInfo;
                 }
             }
         }
@@ -484,12 +484,12 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
                 if (sqrMagnitude <= minMagnitude && targetItem != item)
                 {
                     minMagnitude = sqrMagnitude;
-                    tempItem = item;
+                    nearestItem = item;
                 }
             }
         }
 
-        if (tempItem == null)
+        if (nearestItem == null)
         {
             isNoTarget = true;
             randomDirectionTimer = 0;
@@ -497,7 +497,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
         }
 
         isNoTarget = false;
-        targetItem = tempItem;
+        targetItem = nearestItem;
         // Only hole targets start follow mode; plain items are chased through
         // MoveToUnrevivableItem.
         if (!(targetItem is IHole))

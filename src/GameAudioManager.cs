@@ -16,7 +16,7 @@ public class GameAudioManager : BindableMonoBehaviour
     /// <summary>
     /// Default fade length used by FadeOutBgm, in seconds.
     /// </summary>
-    public static float bgmFadeInTime = 2.0f;
+    public static float bgmFadeOutTime = 2.0f;
     [Serializable]
     public class MultipleAudioUnit
     {
@@ -213,7 +213,7 @@ public class GameAudioManager : BindableMonoBehaviour
     IEnumerator XFade(float duration, AudioSource a1, AudioSource a2, Action runOnEndFunction)
     {
         // Upper clamp bound for both sources is the fading-out source's starting volume.
-        float v1 = a1.volume;
+        float maxVolume = a1.volume;
         float startTime = Time.realtimeSinceStartup;
         float endTime = startTime + duration;
         if (!a2.isPlaying)
@@ -242,8 +242,8 @@ public class GameAudioManager : BindableMonoBehaviour
             percentage = (Time.realtimeSinceStartup - startTime) / duration;
             a1Towards = percentage * a1Volume;
             a2Towards = percentage * (destVolume - a2Volume);
-            a1.volume = Mathf.Clamp((a1Volume - a1Towards) * tempScale, 0.0f, v1);
-            a2.volume = Mathf.Clamp((a2Towards + a2Volume) * tempScale, 0.0f, v1);
+            a1.volume = Mathf.Clamp((a1Volume - a1Towards) * tempScale, 0.0f, maxVolume);
+            a2.volume = Mathf.Clamp((a2Towards + a2Volume) * tempScale, 0.0f, maxVolume);
             yield return null;
         }
 
@@ -437,33 +437,33 @@ public class GameAudioManager : BindableMonoBehaviour
     private static void OutputAudioEnum(StringBuilder sb)
     {
         // One list per usage; the usage becomes the attribute on each generated constant.
-        Dictionary<AudioUsage, List<string>> LanguageFile = new Dictionary<AudioUsage, List<string>>();
+        Dictionary<AudioUsage, List<string>> filesByUsage = new Dictionary<AudioUsage, List<string>>();
 
         string[] pattern = { "*.mp3", "*.wav" };
-        List<string> ALNUM = new List<string>();
+        List<string> commonFiles = new List<string>();
         foreach (string j in pattern)
         {
-            ALNUM.AddRange(Directory.GetFiles(commonPath, j));
+            commonFiles.AddRange(Directory.GetFiles(commonPath, j));
         }
         // Sorted so the generated file stays in a stable order between runs.
-        ALNUM.Sort();
-        LanguageFile.Add(AudioUsage.Common, ALNUM);
+        commonFiles.Sort();
+        filesByUsage.Add(AudioUsage.Common, commonFiles);
 
-        List<string> ELNUM = new List<string>();
+        List<string> inGameFiles = new List<string>();
         foreach (string j in pattern)
         {
-            ELNUM.AddRange(Directory.GetFiles(inGamePath, j));
+            inGameFiles.AddRange(Directory.GetFiles(inGamePath, j));
         }
-        ELNUM.Sort();
-        LanguageFile.Add(AudioUsage.InGameAudio, ELNUM);
+        inGameFiles.Sort();
+        filesByUsage.Add(AudioUsage.InGameAudio, inGameFiles);
 
-        List<string> HLNUM = new List<string>();
+        List<string> mainMenuFiles = new List<string>();
         foreach (string j in pattern)
         {
-            HLNUM.AddRange(Directory.GetFiles(mainMenuPath, j));
+            mainMenuFiles.AddRange(Directory.GetFiles(mainMenuPath, j));
         }
-        HLNUM.Sort();
-        LanguageFile.Add(AudioUsage.MainMenuAudio, HLNUM);
+        mainMenuFiles.Sort();
+        filesByUsage.Add(AudioUsage.MainMenuAudio, mainMenuFiles);
 
         sb.AppendLine("//Auto-generated code ");
         sb.AppendLine();
@@ -471,18 +471,18 @@ public class GameAudioManager : BindableMonoBehaviour
         sb.AppendLine("{");
         
         //使用場景
-        foreach (var i in LanguageFile)
+        foreach (var i in filesByUsage)
         {
-            List<string> lnum = i.Value;
-            int mcount = lnum.Count;
-            for (int j = 0; j < mcount; j++)
+            List<string> files = i.Value;
+            int fileCount = files.Count;
+            for (int j = 0; j < fileCount; j++)
             {
-                string fileName = Path.GetFileNameWithoutExtension(lnum[j]);
+                string fileName = Path.GetFileNameWithoutExtension(files[j]);
                 // The first letter is upper-cased for the identifier; the string value keeps the
                 // file name unchanged.
-                string className = fileName.Substring(0, 1).ToUpper() + fileName.Substring(1);
+                string constName = fileName.Substring(0, 1).ToUpper() + fileName.Substring(1);
                 sb.AppendLine("\t[AudioName(AudioUsage." + i.Key.ToString() + ")]");
-                sb.AppendLine("\tpublic const string " + className + " = \"" + fileName + "\";");
+                sb.AppendLine("\tpublic const string " + constName + " = \"" + fileName + "\";");
             }
         }
 
@@ -558,7 +558,7 @@ public class GameAudioManager : BindableMonoBehaviour
 
     public void FadeOutBgm()
     {
-        StartCoroutine(XOut(bgmFadeInTime, loopBgm, null));
+        StartCoroutine(XOut(bgmFadeOutTime, loopBgm, null));
     }
 
     //淡入淡出
@@ -806,16 +806,16 @@ public class GameAudioManager : BindableMonoBehaviour
         if (mutipleAudioDictionary.ContainsKey (audioName)) {
 			//重複沒播放的聲音直接播放
 			List<MultipleAudioUnit> unitList = mutipleAudioDictionary[audioName];
-			MultipleAudioUnit Unit = null;
+			MultipleAudioUnit freeUnit = null;
 			// Keeps the last idle unit in the list, not the first.
 			foreach (MultipleAudioUnit unit in unitList) {
 				if (unit.audio.isPlaying == false) {
-					Unit = unit;
+					freeUnit = unit;
 				} else {
 					continue;
 				}
 			}
-			if (Unit == null) {
+			if (freeUnit == null) {
 				// The pool per name is capped at maxAudioCount including the scene child; when
 				// full and all are busy, the call is dropped.
 				if (unitList.Count >= maxAudioCount) {
@@ -831,13 +831,13 @@ public class GameAudioManager : BindableMonoBehaviour
 				// The clip comes from the first unit; the other source settings come from
 				// baseAudioPrefab.
 				newUnit.audio.clip = sourceUnit.audio.clip;
-				Unit = newUnit;
+				freeUnit = newUnit;
 				mutipleAudioDictionary[audioName].Add(newUnit);
 			}
 			// Overwrites any earlier owner, so a reused unit answers only to its latest caller.
-			Unit.owner = owner;
-			Unit.audio.pitch = 1f;
-			Unit.audio.Play ();
+			freeUnit.owner = owner;
+			freeUnit.audio.pitch = 1f;
+			freeUnit.audio.Play ();
 		}
 	}
 

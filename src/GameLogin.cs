@@ -73,7 +73,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
 		ClientNetworkService.Instance.ReplyLoginEvent += Instance_ReplyLoginEvent;
         ClientNetworkService.Instance.ReplyCreateAccountEvent += Instance_ReplyCreateAccountEvent;
 		ClientNetworkService.Instance.ReplyGetServerVersionEvent += Instance_ReplyGetServerVersionEvent;
-		ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTriggerTutorialStateEvent;
+		ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTutorialFlagEvent;
         ConnectionController.Instance.ConnectionTimeout += OnConnectionTimeout;
         ConnectionController.Instance.Connected += OnConnected;
 		var bm = BindingManager.Instance;
@@ -91,7 +91,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
 		ClientNetworkService.Instance.ReplyLoginEvent -= Instance_ReplyLoginEvent;
 		ClientNetworkService.Instance.ReplyCreateAccountEvent -= Instance_ReplyCreateAccountEvent;
 		ClientNetworkService.Instance.ReplyGetServerVersionEvent -= Instance_ReplyGetServerVersionEvent;
-		ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTriggerTutorialStateEvent;
+		ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTutorialFlagEvent;
 		if (ConnectionController.Instance != null) {
 			ConnectionController.Instance.ConnectionTimeout -= OnConnectionTimeout;
 			ConnectionController.Instance.Connected -= OnConnected;
@@ -181,7 +181,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
 		}
 	}
 
-	void Instance_ReplyGetTriggerTutorialStateEvent(uint state)
+	void Instance_ReplyGetTutorialFlagEvent(uint flag)
 	{
 		loadingTask.sceneName = "MainMenu";
         done = true;

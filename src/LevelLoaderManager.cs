@@ -16,12 +16,12 @@ public class LevelLoaderManager
     /// <summary>
     /// 加载一系列场景
     /// </summary>
-    /// <param name="sceneName">需要加载的场景名称</param>
-    public static void LoadScene(string[] sceneName)
+    /// <param name="sceneNames">需要加载的场景名称</param>
+    public static void LoadScene(string[] sceneNames)
     {
         // Must be set before the LevelLoader scene starts, because GameLevelLoader reads it in
         // Start.
-        sceneSequence = sceneName;
+        sceneSequence = sceneNames;
         //加载进度界面
         SceneManager.LoadScene("LevelLoader");
     }

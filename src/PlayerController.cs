@@ -572,10 +572,10 @@ public class PlayerController : MonoBehaviour, IHole, IEatableTarget
     public void InstantiateBlackHoleAvatar(AvatarData playerData)
     {
         GameObject avatar = Resources.Load<GameObject>("BlackHoles/BlackHole/" + playerData.InGameAssetName);
-        GameObject avatarObj = Instantiate(avatar);
-        avatarObj.transform.SetParent(this.avatarObj.transform);
-        avatarObj.transform.localPosition = Vector3.zero;
-        avatarObj.transform.localScale = Vector3.one;
+        GameObject avatarInstance = Instantiate(avatar);
+        avatarInstance.transform.SetParent(this.avatarObj.transform);
+        avatarInstance.transform.localPosition = Vector3.zero;
+        avatarInstance.transform.localScale = Vector3.one;
     }
 
     public virtual void Kill()

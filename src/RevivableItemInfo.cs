@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A pooled walker that loops along roadRositions and goes back to its pool when eaten.
+/// A pooled walker that loops along roadPositions and goes back to its pool when eaten.
 /// </summary>
 public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
 {
@@ -29,7 +29,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
     internal BaseSpawnUnit owner;
 
     //小人跑动路径
-    internal Transform[] roadRositions;
+    internal Transform[] roadPositions;
 
     List<Collider> colliders;
 
@@ -60,14 +60,14 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
 
         // It starts at the waypoint before the target. For index 0 that is the last point, which
         // closes the loop.
-        transform.LookAt(roadRositions[theNextRoadPointIndex]);
+        transform.LookAt(roadPositions[theNextRoadPointIndex]);
         if (theNextRoadPointIndex - 1 < 0)
         {
-            transform.position = roadRositions[roadRositions.Length - 1].position;
+            transform.position = roadPositions[roadPositions.Length - 1].position;
         }
         else
         {
-            transform.position = roadRositions[theNextRoadPointIndex - 1].position;
+            transform.position = roadPositions[theNextRoadPointIndex - 1].position;
         }
 
         if (!unlocked)
@@ -142,7 +142,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         {
             return;
         }
-        var tempPos = roadRositions[theNextRoadPointIndex].position;
+        var tempPos = roadPositions[theNextRoadPointIndex].position;
         tempPos.y = transform.position.y;
 
         var targetDir = (tempPos - transform.position);
@@ -156,7 +156,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
             movement = tempPos;
 
             theNextRoadPointIndex++;
-            if (theNextRoadPointIndex >= roadRositions.Length)
+            if (theNextRoadPointIndex >= roadPositions.Length)
             {
                 theNextRoadPointIndex = 0;
             }

@@ -26,7 +26,7 @@ public class RoadSpawnUnit : BaseSpawnUnit
 
         obj.transform.SetParent(LevelItemManager.Instance.transform);
         var info = obj.GetComponent<RevivableItemInfo>();
-        info.roadRositions = roadPositions;
+        info.roadPositions = roadPositions;
         info.owner = this;
         info.theNextRoadPointIndex = Random.Range(0, roadPositions.Length);
         info.InitInstance();

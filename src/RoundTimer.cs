@@ -76,9 +76,9 @@ public class RoundTimer : MonoBehaviour
         }
 
         // Whole seconds left in the round; with oneRoundTime 120 and 30.4s elapsed this is 89.
-        var temp = (int)(oneRoundTime - roundTimer);
+        var secondsLeft = (int)(oneRoundTime - roundTimer);
         // UI work runs only once per whole-second change; every other frame returns early below.
-        if (remainingTime != temp)
+        if (remainingTime != secondsLeft)
         {
             // Shows the value from before this update, so the display lags the real remaining time
             // by one tick.
@@ -94,7 +94,7 @@ public class RoundTimer : MonoBehaviour
             }
             // Updated after the display calls, so the checks above compare against the previous
             // second.
-            remainingTime = temp;
+            remainingTime = secondsLeft;
         }
         else
         {

@@ -632,7 +632,7 @@ public class ScreenManagerEx : MonoBehaviour
         if (!menuCheck)
             return false;
 
-        MenuPanelItem itemA = null;
+        MenuPanelItem exitItem = null;
         // Physic exit the openList, from the top panel down
         for (int i = openList.Count - 1; i >= 0; i--)
         {
@@ -642,14 +642,14 @@ public class ScreenManagerEx : MonoBehaviour
 
             if(item.menuPanelItem.supportPhysicExit)
             {
-                itemA = item.menuPanelItem;
+                exitItem = item.menuPanelItem;
                 break;
             }
         }
 
-        if (itemA != null)
+        if (exitItem != null)
         {
-            itemA.OnPhysicExit();
+            exitItem.OnPhysicExit();
         }
         else
         {

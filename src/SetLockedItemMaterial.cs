@@ -39,13 +39,13 @@ public class SetLockedItemMaterial : MonoBehaviour
     [ContextMenu("Init")]
     public void Init()
     {
-        Renderer[] rederers = GetComponentsInChildren<Renderer>();
-        configs = new MaterialConfig[rederers.Length];
-        for (int i = 0; i < rederers.Length; i++)
+        Renderer[] renderers = GetComponentsInChildren<Renderer>();
+        configs = new MaterialConfig[renderers.Length];
+        for (int i = 0; i < renderers.Length; i++)
         {
             configs[i] = new MaterialConfig();
-            configs[i].meshRenderer = rederers[i];
-            configs[i].originalMaterial = rederers[i].sharedMaterials;
+            configs[i].meshRenderer = renderers[i];
+            configs[i].originalMaterial = renderers[i].sharedMaterials;
 
             // Rebuilt for each renderer with its own slot count, and kept in its config.
             specialMaterials = new Material[configs[i].originalMaterial.Length];

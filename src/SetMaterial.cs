@@ -71,13 +71,13 @@ public class SetMaterial : MonoBehaviour
     [ContextMenu("Init")]
     public void Init()
     {
-        Renderer[] rederers = GetComponentsInChildren<Renderer>();
-        configs = new MaterialConfig[rederers.Length];
-        for (int i = 0; i < rederers.Length; i++)
+        Renderer[] renderers = GetComponentsInChildren<Renderer>();
+        configs = new MaterialConfig[renderers.Length];
+        for (int i = 0; i < renderers.Length; i++)
         {
             configs[i] = new MaterialConfig();
-            configs[i].meshRenderer = rederers[i];
-            configs[i].originalMaterial = rederers[i].sharedMaterials;
+            configs[i].meshRenderer = renderers[i];
+            configs[i].originalMaterial = renderers[i].sharedMaterials;
 
             // Same as in SetLockedItemMaterial: each renderer keeps a special array of its own
             // slot count.

@@ -13,7 +13,7 @@ public class StandingItemRevive : BaseSpawnUnit
     private float bornTimer;
     private int currentCount = 0;
     internal bool[] isTakenOver;
-    private bool initiailzed = false;
+    private bool initialized = false;
 
     public override bool TrySpawnItem(GameObject prefab, ObjectPool pool, ElementSpawnManager manager)
     {
@@ -24,7 +24,7 @@ public class StandingItemRevive : BaseSpawnUnit
         }
 
         // The interval applies only after the first fill; the initial call spawns immediately.
-        if (Time.time - bornTimer < timeInterval && initiailzed)
+        if (Time.time - bornTimer < timeInterval && initialized)
         {
             return true;
         }
@@ -34,9 +34,9 @@ public class StandingItemRevive : BaseSpawnUnit
             return true;
         }
 
-        if (!initiailzed)
+        if (!initialized)
         {
-            initiailzed = true;
+            initialized = true;
             // The first call fills up to maxCount, asking the manager for a new prefab each time,
             // and stops early when none is left.
             for (int i = 0; i < maxCount; i++)

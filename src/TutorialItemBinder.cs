@@ -87,9 +87,9 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
     /// Sibling index, layers, parent, position and scale saved when the view is lifted; they are
     /// shared by the highlight and the panel paths.
     /// </summary>
-    private int sliblingIndex;
+    private int siblingIndex;
 
-    private int runingTimeExtraValue;
+    private int runtimeExtraValue;
 
     private IDataContext dataContext;
     
@@ -142,7 +142,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
                     return;
             }
 
-            runingTimeExtraValue = value;
+            runtimeExtraValue = value;
             extraCondition = false;
 
             // Records registration before this call, so a node that registers here is not
@@ -294,11 +294,11 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
             // The names read from the bound value's side: GreaterEqual is true when the stored
             // runtime value is at least the argument, e.g. stored 4 matches 3 and 4.
             case ConditionCheck.Equal:
-                return (value == runingTimeExtraValue);
+                return (value == runtimeExtraValue);
             case ConditionCheck.GreaterEqual:
-                return (value <= runingTimeExtraValue);
+                return (value <= runtimeExtraValue);
             case ConditionCheck.LessEqual:
-                return (value >= runingTimeExtraValue);
+                return (value >= runtimeExtraValue);
         }
         return false;
     }
@@ -317,7 +317,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
         // Other nodes run Init from Update on their first frame; first-child nodes wait
         // waitFrameCount frames instead.
         if (onlyApplyFirstChild)
-            StartCoroutine(AsynInit());
+            StartCoroutine(AsyncInit());
     }
 
     void OnDestroy()
@@ -327,7 +327,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
         
     }
 
-    IEnumerator AsynInit()
+    IEnumerator AsyncInit()
     {
         int frameCount = waitFrameCount;
         while(frameCount > 0)
@@ -399,7 +399,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
         if (!init)
         {
             if (onlyApplyFirstChild && dataContext != null)
-                StartCoroutine(AsynInit());
+                StartCoroutine(AsyncInit());
             return;
         }
         if (registerSuccess)
@@ -484,27 +484,27 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
                 extraCondition = false;
                 break;
             case KPICompleteFunction.Less:
-                if (runingTimeExtraValue < extraConditionValue)
+                if (runtimeExtraValue < extraConditionValue)
                     extraCondition = true;
                 break;
             case KPICompleteFunction.LessEqual:
-                if (runingTimeExtraValue <= extraConditionValue)
+                if (runtimeExtraValue <= extraConditionValue)
                     extraCondition = true;
                 break;
             case KPICompleteFunction.Greater:
-                if (runingTimeExtraValue > extraConditionValue)
+                if (runtimeExtraValue > extraConditionValue)
                     extraCondition = true;
                 break;
             case KPICompleteFunction.GreaterEqual:
-                if (runingTimeExtraValue >= extraConditionValue)
+                if (runtimeExtraValue >= extraConditionValue)
                     extraCondition = true;
                 break;
             case KPICompleteFunction.Equal:
-                if (runingTimeExtraValue == extraConditionValue)
+                if (runtimeExtraValue == extraConditionValue)
                     extraCondition = true;
                 break;
             case KPICompleteFunction.NotEqual:
-                if (runingTimeExtraValue != extraConditionValue)
+                if (runtimeExtraValue != extraConditionValue)
                     extraCondition = true;
                 break;
             case KPICompleteFunction.Always:
@@ -540,7 +540,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
         if (flag)
         {
 
-            sliblingIndex = panelParent.GetSiblingIndex();
+            siblingIndex = panelParent.GetSiblingIndex();
             layerIndex = panelParent.gameObject.layer;
 
             parentNode = panelParent.parent;
@@ -556,7 +556,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
             // Restore order matters: reparenting first, then sibling index and layers, then local
             // transform values in the old parent's space.
             panelParent.SetParent(parentNode);
-            panelParent.SetSiblingIndex(sliblingIndex);
+            panelParent.SetSiblingIndex(siblingIndex);
             Transform[] subViews = panelParent.GetComponentsInChildren<Transform>(true);
             foreach (Transform subview in subViews)
             {
@@ -582,7 +582,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
         Transform panelParent = targetView ? targetView : transform;
         if (flag)
         {
-            sliblingIndex = panelParent.GetSiblingIndex();
+            siblingIndex = panelParent.GetSiblingIndex();
             layerIndex = panelParent.gameObject.layer;
 
             parentNode = panelParent.parent;
@@ -604,7 +604,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
         {
             guideManager.DisableHand();
             panelParent.SetParent(parentNode);
-            panelParent.SetSiblingIndex(sliblingIndex);
+            panelParent.SetSiblingIndex(siblingIndex);
             Transform[] subViews = panelParent.GetComponentsInChildren<Transform>(true);
             foreach(Transform subview in subViews)
             {

@@ -69,7 +69,7 @@ namespace ColorRoad.Tests
         }
 
         // The game's internal fields, as the Inspector's debug view shows them.
-        static T F<T>(object o, string name)
+        static T Field<T>(object o, string name)
         {
             for (var t = o.GetType(); ; t = t.BaseType)
             {
@@ -82,7 +82,7 @@ namespace ColorRoad.Tests
         static int Eaten(PlayerController hole, string key)
         {
             int count;
-            F<Dictionary<string, int>>(hole, "eatTargets").TryGetValue(key, out count);
+            Field<Dictionary<string, int>>(hole, "eatTargets").TryGetValue(key, out count);
             return count;
         }
 
@@ -94,15 +94,15 @@ namespace ColorRoad.Tests
             PlayerPowerUpController.Instance.AddPowerUp(PowerUpType.ScaleUp);
             Load(start: false);
 
-            Assert.True(F<bool>(player, "isPlayer"));
-            Assert.Equal("Tester", F<string>(player, "playerName"));
-            Assert.Equal(data.FlagName, F<string>(player, "headIcon"));
+            Assert.True(Field<bool>(player, "isPlayer"));
+            Assert.Equal("Tester", Field<string>(player, "playerName"));
+            Assert.Equal(data.FlagName, Field<string>(player, "headIcon"));
             Assert.Equal("BlackHole_02(Clone)", player.avatarObj.transform.GetChild(0).name);
             Assert.Same(player, ScoreViewModel.Instance.player);
             Assert.Equal(3, Level(player));
             Assert.Empty(PlayerPowerUpController.Instance.GetAllPowerUp());
 
-            var names = GameObject.FindObjectsOfType<PlayerController>().Where(h => h != player && !(h is Tornado)).Select(h => F<string>(h, "playerName")).ToList();
+            var names = GameObject.FindObjectsOfType<PlayerController>().Where(h => h != player && !(h is Tornado)).Select(h => Field<string>(h, "playerName")).ToList();
             Assert.Equal(4, names.Distinct().Count(n => n != null));
             Assert.Equal(2, Level(GameObject.FindObjectOfType<Tornado>()));
         }
@@ -455,7 +455,7 @@ namespace ColorRoad.Tests
             EngineHost.Frame();
 
             // Each unit took two copies for its first two positions; none is left to choose.
-            Assert.Equal(new[] { true, true }, F<bool[]>(other, "isTakenOver"));
+            Assert.Equal(new[] { true, true }, Field<bool[]>(other, "isTakenOver"));
             Assert.Null(manager.GetCurrentPrefab());
             var infos = unit.revivePositions.Select(p => GameObject.FindObjectsOfType<StandingReviveItemInfo>().FirstOrDefault(i => i.transform.position == p.position && i.name.StartsWith("Crate"))).ToArray();
             Assert.NotNull(infos[0]);
@@ -465,10 +465,10 @@ namespace ColorRoad.Tests
 
             infos[0].Kill();
             Assert.Same(prefab, manager.GetCurrentPrefab());
-            Assert.False(F<bool[]>(unit, "isTakenOver")[0]);
+            Assert.False(Field<bool[]>(unit, "isTakenOver")[0]);
             EngineHost.Wait(1.1f);
             Assert.True(unit.TrySpawnItem(prefab, pool, manager));
-            Assert.True(F<bool[]>(unit, "isTakenOver")[0]);
+            Assert.True(Field<bool[]>(unit, "isTakenOver")[0]);
             Assert.Null(manager.GetCurrentPrefab());
         }
 

@@ -18,7 +18,7 @@ namespace Gravity.ColorRoad
         void UnlockItems(string itemID, ItemType itemType, int count);
         void SelectPlayerAvatar(string itemID);
         void ClaimNormalReward(int count);
-        void SetTutorialState(int stateCount);
+        void SetTutorialState(int tutorialState);
         void GetTutorialState();
         void SetTutorialFlag(uint flag);
         void GetTutorialFlag();

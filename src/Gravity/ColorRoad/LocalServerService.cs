@@ -212,10 +212,10 @@ namespace Gravity.ColorRoad
 
         public void SoloGameOverSettlement(int progressID)
         {
-            var rankRewardDataList = gameData.soloRewardDataList;
+            var soloRewardDataList = gameData.soloRewardDataList;
             SoloRewardData soloRewardData = null;
             // Linear search on ItemID. The first match wins if the list holds duplicates.
-            foreach (var data in rankRewardDataList)
+            foreach (var data in soloRewardDataList)
             {
                 if (data.ItemID == progressID)
                 {
@@ -740,7 +740,7 @@ namespace Gravity.ColorRoad
             SyncInventory();
         }
 
-        private void RandomVirtualIndex(int count, int maxContainer, ref List<int> container)
+        private void RandomVirtualIndex(int count, int maxValue, ref List<int> container)
         {
             if (count == 0)
             {
@@ -758,8 +758,8 @@ namespace Gravity.ColorRoad
                     break;
                 }
 
-                // Unity's int Range excludes the upper bound, so values fall in 0..maxContainer-1.
-                var value = UnityEngine.Random.Range(0, maxContainer);
+                // Unity's int Range excludes the upper bound, so values fall in 0..maxValue-1.
+                var value = UnityEngine.Random.Range(0, maxValue);
 
                 if (container.Contains(value))
                 {
@@ -791,9 +791,9 @@ namespace Gravity.ColorRoad
         /// Sends a failure reply itself on every false result. Unknown unlock types pass with no
         /// check.
         /// </summary>
-        private bool VerifyUnlock(string unlockID, UnlockType unlcokType)
+        private bool VerifyUnlock(string unlockID, UnlockType unlockType)
         {
-            switch (unlcokType)
+            switch (unlockType)
             {
                 case UnlockType.Currency:
                     var data = gameData.GetCurrencyUnlockData(unlockID);
@@ -823,9 +823,9 @@ namespace Gravity.ColorRoad
             return true;
         }
 
-        private void SpendUnlockCost(string unlockID, UnlockType unlcokType, string itemID)
+        private void SpendUnlockCost(string unlockID, UnlockType unlockType, string itemID)
         {
-            switch (unlcokType)
+            switch (unlockType)
             {
                 case UnlockType.Currency:
                     var data = gameData.GetCurrencyUnlockData(unlockID);
@@ -934,14 +934,14 @@ namespace Gravity.ColorRoad
             gameStateMessage = null;
         }
 
-        public void SetTutorialState(int stateCount)
+        public void SetTutorialState(int tutorialState)
         {
             // Values are capped at 1. Lower or negative values are stored as they are.
-            if (stateCount > 1)
+            if (tutorialState > 1)
             {
-                stateCount = 1;
+                tutorialState = 1;
             }
-            state.TutorialState = stateCount;
+            state.TutorialState = tutorialState;
             SaveState();
             clientService.RaiseReplySetTutorialStateEvent(MissionResult.Success, state.TutorialState);
         }
@@ -1176,10 +1176,10 @@ namespace Gravity.ColorRoad
 
         public void ClaimNormalReward(int count)
         {
-            var conditon = new TimeSpan(0, 5, 0);
+            var rewardInterval = new TimeSpan(0, 5, 0);
             // A reward can be claimed at most once every five minutes. The amount comes from the
             // caller and is not clamped.
-            if (TimeUtility.Now() - player.LastRewardTime < conditon)
+            if (TimeUtility.Now() - player.LastRewardTime < rewardInterval)
             {
                 clientService.RaiseReplyClaimNormalRewardEvent(count, InventoryResult.InvalidPayment);
                 return;
