@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BaseRobot : PlayerController
 {
-    private const float MapEdge = 142f;
+    protected const float MapEdge = 142f;
 
     /// <summary>
     /// A hole that could eat this robot and is nearer than this makes it flee.

@@ -75,8 +75,8 @@ public class HardRobot : BaseRobot
                 Vector3 pos = transform.position;
                 back.y = pos.y;
                 SetDirection(back - pos);
-                back.x = Mathf.Clamp(back.x, -142f, 142f);
-                back.z = Mathf.Clamp(back.z, -142f, 142f);
+                back.x = Mathf.Clamp(back.x, -MapEdge, MapEdge);
+                back.z = Mathf.Clamp(back.z, -MapEdge, MapEdge);
                 transform.position = back;
                 // It flees until the lock time runs out or the target is deactivated.
                 if (changeTargetTimer - Time.time < 0 || !farTarget.gameObject.activeInHierarchy)
@@ -100,13 +100,13 @@ public class HardRobot : BaseRobot
             //正常情况靠近后吞食黑洞
             if (targetHole.GetItemLevel() < currentLevel)
             {
-                Vector3 target = Vector3.MoveTowards(transform.position, targetHole.transform.position, Time.deltaTime * moveSpeed);
+                Vector3 newTarget = Vector3.MoveTowards(transform.position, targetHole.transform.position, Time.deltaTime * moveSpeed);
                 Vector3 pos = transform.position;
-                target.y = pos.y;
-                SetDirection(target - pos);
+                newTarget.y = pos.y;
+                SetDirection(newTarget - pos);
 
                 // Hitting the map edge ends the chase early.
-                bool clampEdge = ClampEdge(ref target);
+                bool clampEdge = ClampEdge(ref newTarget);
 
                 if (clampEdge || attackTimer - Time.time < 0)
                 {
@@ -123,7 +123,7 @@ public class HardRobot : BaseRobot
                     }
                     targetHole = null;
                 }
-                transform.position = target;
+                transform.position = newTarget;
                 return;
             }
             //不能吃黑洞，需要迅速寻找目标
@@ -257,7 +257,7 @@ public class HardRobot : BaseRobot
     {
         var targets = LevelItemManager.Instance.holesContainer;
         PlayerController holeTarget = null;
-        float cacheFloat = Mathf.Infinity;
+        float closestDistance = Mathf.Infinity;
         foreach (var item in targets)
         {
             if (item == null)
@@ -282,7 +282,7 @@ public class HardRobot : BaseRobot
 
             float currentDistance = (item.transform.position - transform.position).sqrMagnitude;
 
-            if (currentDistance >= cacheFloat)
+            if (currentDistance >= closestDistance)
             {
                 continue;
             }
@@ -294,7 +294,7 @@ public class HardRobot : BaseRobot
                 continue;
             }
 
-            cacheFloat = currentDistance;
+            closestDistance = currentDistance;
             holeTarget = item;
         }
 
