@@ -256,9 +256,9 @@ public class ElementSpawnManager : MonoBehaviour
         }
 
 
-        PrefabConfig temp = null;
+        PrefabConfig spawnConfig = null;
         //提前判断优化速度
-        if (!configContainer.TryGetValue(config.prefab, out temp))
+        if (!configContainer.TryGetValue(config.prefab, out spawnConfig))
         {
             return;
         }
@@ -268,7 +268,7 @@ public class ElementSpawnManager : MonoBehaviour
         {
             return;
         }
-        validPrefabContainer.Add(temp);
+        validPrefabContainer.Add(spawnConfig);
     }
 
     public void GetFreeObject(ObjectPool.PrefabConfig config)
@@ -279,9 +279,9 @@ public class ElementSpawnManager : MonoBehaviour
             return;
         }
 
-        PrefabConfig temp = null;
+        PrefabConfig spawnConfig = null;
         //提前判断优化速度
-        if (!configContainer.TryGetValue(config.prefab, out temp))
+        if (!configContainer.TryGetValue(config.prefab, out spawnConfig))
         {
             return;
         }
@@ -290,7 +290,7 @@ public class ElementSpawnManager : MonoBehaviour
         {
             return;
         }
-        validPrefabContainer.Remove(temp);
+        validPrefabContainer.Remove(spawnConfig);
     }
 
 

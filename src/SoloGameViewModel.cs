@@ -172,7 +172,7 @@ public class SoloGameViewModel : BindableMonoBehaviour
     {
         progressTimer = 0;
 
-        var temp = progress;
+        var targetProgress = progress;
 
         // The raw field is cleared without notifying, so the animation below runs from 0 up to the
         // saved value and the setter fires on every step.
@@ -181,11 +181,11 @@ public class SoloGameViewModel : BindableMonoBehaviour
         while (true)
         {
             progressTimer += Time.deltaTime;
-            // Linear ramp: with temp 0.6 and duration 1, at 0.5s Progress is 0.3.
-            Progress = Mathf.Lerp(0, temp, progressTimer / progressDuration);
+            // Linear ramp: with targetProgress 0.6 and duration 1, at 0.5s Progress is 0.3.
+            Progress = Mathf.Lerp(0, targetProgress, progressTimer / progressDuration);
             if (progressTimer > progressDuration)
             {
-                Progress = temp;
+                Progress = targetProgress;
                 break;
             }
             yield return null;
